@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Europe25d
+{
+    public partial class App : Application
+    {
+    }
+}
