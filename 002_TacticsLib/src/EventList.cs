@@ -505,7 +505,7 @@ namespace TacticsLib
                 return true;
             }
 
-            GameHex theHex = Utility.Work.Board.GetHex(col, row);
+            GameHex theHex = Utility.Work.Board.GetHex(row, col);
             if (theHex == null)
             {
                 aSummaryMsgs.Add(new ResultLine("Invalid Reinforcement hex (" + col + "," + row + "), skipping", badBrush, ResultBox.CenterState.LEFT));

@@ -4,9 +4,7 @@ using System.IO;
 using System.Text;
 using System.Xml;                   // for XmlDocument
 using System.Xml.Serialization;     // for XmlSerializer
-using UtilityLib;
 using WpfGameLib;
-using WpfGameLib.Fighter;
 using static WpfGameLib.IdLibrary;
 
 

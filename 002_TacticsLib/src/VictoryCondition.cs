@@ -142,8 +142,8 @@ namespace TacticsLib
             if (vci == null)
                 return;
 
-            // A WHITE_WINS item ignores a BLACK leader, so BLACK never changes its score.
-            if (vci.VicType == VictoryConditionItem.VicConType.WHITE_WINS
+            // An ALLIED_ONLY item ignores a BLACK leader, so BLACK never changes its score.
+            if (vci.VicType == VictoryConditionItem.VictoryType.ALLIED_ONLY
                 && aLeaderSide == Utility.Side.BLACK)
             {
                 return;

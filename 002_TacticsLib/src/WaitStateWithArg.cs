@@ -14,7 +14,7 @@ namespace TacticsLib
         public object OtherArg2 { get; set; }
         public List<GameHex> GameSquareListArg { get; set; }
 
-        public WaitStateWithArg(Utility.WaitState aCurrentState, object aArg1)
+        public WaitStateWithArg(Utility.WaitState aCurrentState, object aArg1 = null)
         {
             CurrentState = aCurrentState;
             NextState = Utility.WaitState.END_CHECKS;
@@ -23,7 +23,7 @@ namespace TacticsLib
             GameSquareListArg = null;
         }
 
-        public WaitStateWithArg(Utility.WaitState aCurrentState, object aArg1, object aArg2, List<GameHex> aGameSquareListArg)
+        public WaitStateWithArg(Utility.WaitState aCurrentState, object aArg1, object aArg2, List<GameHex> aGameSquareListArg = null)
         {
             CurrentState = aCurrentState;
             NextState = Utility.WaitState.END_CHECKS;

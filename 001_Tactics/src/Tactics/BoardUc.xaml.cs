@@ -100,7 +100,7 @@ namespace Tactics
         private void SpriteClick(System.Windows.Shapes.Rectangle sprite, Point adjMouse)
         {
             // While a move or attack command is active, a left click acts as a right click.
-            if (CurCommand == CommandMode.IsMove || CurCommand == CommandMode.IsAttack)
+            if (CurCommand == CommandMode.MOVE || CurCommand == CommandMode.FIRE)
             {
                 RSpriteClick(sprite, adjMouse);
                 return;
@@ -116,10 +116,10 @@ namespace Tactics
                 // Passing true restores highlighting of all hexes, undoing the move-range
                 // highlight.
                 Work.Board.SetHighlights(gc, true, 0);
-                var location = Work.Board.GetLocationByImageRectName(sprite.Name, ref lGameHex);
+                var location = Work.Board.GetLocationByImageRectName(sprite.Name, out lGameHex);
                 if (location != null)
                 {
-                    var ab = new ProductionWindow(location, Side.Axis);
+                    var ab = new ProductionWindow(location, Work.Players.GetCurrentSide());
                     ab.CenterInScreen();
                     ab.ShowDialog();
                     // ShowDialog blocks, so the hex is redrawn only once the production dialog
@@ -144,8 +144,8 @@ namespace Tactics
         }
         private void RightButtonUpAction(object arg1)
         {
-            // Right clicks do nothing unless the game is waiting for a right-click target.
-            if (IgnoreEvents || mState != WaitState.SeekingRightClickTarget)
+            // Right clicks do nothing unless the board is idle, which is when it waits for a right-click target.
+            if (IgnoreEvents || mState != WaitState.SHOW_CURRENT_BOARD)
                 return;
             IgnoreEvents = true;
             Point adjMouse = GetAdjustedMousePosition();
@@ -184,7 +184,7 @@ namespace Tactics
 
             // Built from Work.Victory before the board changes.
             SaveVictory = new VictoryCondition(Work.Victory);
-            WaitStateWithArg nextStates = new WaitStateWithArg(WaitState.AnimateMove);
+            WaitStateWithArg nextStates = new WaitStateWithArg(WaitState.MOVE_SETUP);
             mHandleWaitState(new WaitStateWithArgList(nextStates));
         }
 
@@ -205,16 +205,16 @@ namespace Tactics
         {
             // Order matters: the start state is announced, the modal combat dialog runs, and the
             // end state is sent only after it closes.
-            const WaitState lStartAttackAnimation = WaitState.StartAttackAnimation;
-            const WaitState lEndAttackAnimation = WaitState.EndAttackAnimation;
+            const WaitState lStartAttackAnimation = WaitState.HDETONATEWEAPONLIST;
+            const WaitState lEndAttackAnimation = WaitState.DESTROYTARGETS;
             SaveVictory = new VictoryCondition(Work.Victory);
             var lSquaresInvolved = GetSquaresInvolved(aMovingUnit, aDestinationHex);
             // Announce animation coming.
             WaitStateWithArg nextStates = new WaitStateWithArg(
-                nextState1: lStartAttackAnimation,
-                parent: this,
-                childObj: Work.mMovingUnit,
-                aList: lSquaresInvolved);
+                aCurrentState: lStartAttackAnimation,
+                aArg1: this,
+                aArg2: Work.mMovingUnit,
+                aGameSquareListArg: lSquaresInvolved);
             mHandleWaitState(new WaitStateWithArgList(nextStates));
 
             // The defender is the first unit in the target hex, so that hex must hold at least one
@@ -225,10 +225,10 @@ namespace Tactics
 
             // Announce animation completing.
             nextStates = new WaitStateWithArg(
-                nextState1: lEndAttackAnimation,
-                parent: this,
-                childObj: Work.mMovingUnit,
-                aList: lSquaresInvolved);
+                aCurrentState: lEndAttackAnimation,
+                aArg1: this,
+                aArg2: Work.mMovingUnit,
+                aGameSquareListArg: lSquaresInvolved);
             mHandleWaitState(new WaitStateWithArgList(nextStates));
 
             Work.mMovingUnit = null;
@@ -314,7 +314,7 @@ namespace Tactics
             if (unit != null)
                 return "Unit: " + unit.GetHelpInfo();
 
-            var location = Work.Board.GetLocationByImageRectName(sprite.Name, ref sec);
+            var location = Work.Board.GetLocationByImageRectName(sprite.Name, out sec);
             if (location != null)
                 return "Loc: " + location.GetHelpInfo();
 
@@ -467,7 +467,7 @@ namespace Tactics
 
             foreach (var sq in aSquares)
             {
-                sq.Enhancement2 = GameHex.EnhancementType2.ExplodeAnimation;
+                sq.Enhancement2 = GameHex.EnhancementType2.CROSSHAIRS_HIT;
                 sq.SetTerrainImage(gc);
                 sq.AddExplosionToCanvas(gc);
                 // The current scale and offset are applied so the explosion lines up with the
@@ -508,7 +508,7 @@ namespace Tactics
                 return;
             foreach (var sq in squares)
             {
-                sq.Enhancement2 = GameHex.EnhancementType2.None;
+                sq.Enhancement2 = GameHex.EnhancementType2.NONE;
                 sq.SetTerrainImage(gc);
             }
             logger.Info("EndDetonations: SetTerrainImage completed");

@@ -201,7 +201,7 @@ namespace Tactics
             string err;
             RectCanvas gc2 = new RectCanvas() { Width = (double)clientwidth, Height = (double)clientheight };
 
-            SpriteAnimatedSequenceImage bsi = UnitImage.CreateImageRectNoTransform(aUnit.Ttype, aUnit.Btype, UnitImage.FigureSize.Normal, aUnit.Name, aUnit.BaseName, aUnit.Strength, aUnit.Owner, false);
+            SpriteAnimatedSequenceImage bsi = UnitImage.CreateImageRectNoTransform(aUnit.Ttype, aUnit.Btype, UnitImage.FigureSize.MEDIUM, aUnit.Name, aUnit.BaseName, aUnit.Strength, aUnit.Owner, false);
 
             // The canvas is added to the grid only after the figure is placed, so on failure row 1
             // stays empty.

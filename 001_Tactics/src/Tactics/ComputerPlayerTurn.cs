@@ -68,7 +68,7 @@ namespace Tactics
                             Utility.SaveVictory = new VictoryCondition(Utility.Work.Victory);
                             Utility.Work.mMovingUnit = curUnit;
                             Utility.Work.mDestinationHex = ah;
-                            WaitStateWithArg wsa = new WaitStateWithArg(Utility.WaitState.MoveUnit, null, null, null);
+                            WaitStateWithArg wsa = new WaitStateWithArg(Utility.WaitState.MOVE_SETUP, null, null, null);
                             mHandleWaitState(new WaitStateWithArgList(wsa, null, null, null, null, null));
                             break;
                         }

@@ -53,7 +53,7 @@ namespace Tactics
             WinGameMessage.Width = double.NaN;
             WinGameMessage.Height = double.NaN;
             HandleWaitState(new WaitStateWithArgList(
-                new WaitStateWithArg(WaitState.SetupGameIntro)));
+                new WaitStateWithArg(WaitState.PREGAME)));
         }
 
         private void SetMenuEnable(bool aEnable)
@@ -87,8 +87,8 @@ namespace Tactics
                 return;
             }
             HandleWaitState(new WaitStateWithArgList(
-                new WaitStateWithArg(WaitState.ResetForNewGame),
-                new WaitStateWithArg(WaitState.SetupGameStart)));
+                new WaitStateWithArg(WaitState.RESET_MAIN_SCREEN),
+                new WaitStateWithArg(WaitState.STARTGAME)));
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace Tactics
 
             // Only the German side is played by the computer.
             List<Side> sideList = new List<Side>();
-            sideList.Add(Side.German);
+            sideList.Add(Side.BLACK);
 
             foreach (Side cSide in sideList)
             {
@@ -194,7 +194,7 @@ namespace Tactics
         {
             EndTurnAction();
             HandleWaitState(new WaitStateWithArgList(
-                new WaitStateWithArg(WaitState.EndTurn)));
+                new WaitStateWithArg(WaitState.END_TURN)));
             logger.Info("endTurnBtn_Click:6:");
             return;
         }
@@ -256,10 +256,10 @@ namespace Tactics
         {
             if (aIsNewGame)
             {
-                if (Utility.mState != WaitState.ShowCurrentBoard)
+                if (Utility.mState != WaitState.SHOW_CURRENT_BOARD)
                 {
                     HandleWaitState(new WaitStateWithArgList(
-                        new WaitStateWithArg(WaitState.ShowGameList)));
+                        new WaitStateWithArg(WaitState.ENDGAMELIST)));
                     return true;
                 }
             }
@@ -298,7 +298,7 @@ namespace Tactics
             WaitStateWithArg wsa;
             if (wsa1.GetCount() < 1)
             {
-                wsa = new WaitStateWithArg(WaitState.ShowCurrentBoard);
+                wsa = new WaitStateWithArg(WaitState.SHOW_CURRENT_BOARD);
             }
             else
             {
@@ -310,49 +310,49 @@ namespace Tactics
             mState = wsa.CurrentState;
             switch (wsa.CurrentState)
             {
-                case WaitState.SetupGameIntro:
+                case WaitState.PREGAME:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(PreGame), wsa1);
                     break;
-                case WaitState.SetupGameStart:
+                case WaitState.STARTGAME:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(StartGame), wsa1);
                     break;
                 // This state and DestroyListStart do not go through WaitPopper. Each one builds a
                 // new list and handles that, so the list passed in is not continued here.
-                case WaitState.ShowGameList:    // a shortcut since this one does not have user's intervention
+                case WaitState.ENDGAMELIST:    // a shortcut since this one does not have user's intervention
                     EndGameList();
                     break;
-                case WaitState.EndTurn:
+                case WaitState.END_TURN:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(EndTurnState), wsa1);
                     break;
-                case WaitState.EndGame:
+                case WaitState.ENDGAME:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(EndGame), wsa1);
                     break;
-                case WaitState.ResetForNewGame: // no actions required for this state
+                case WaitState.RESET_MAIN_SCREEN: // no actions required for this state
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(ResetMainScreen), wsa1);
                     break;
-                case WaitState.DestroyListStart:    // a shortcut since this one does not have user's intervention
+                case WaitState.HDETONATEWEAPONLIST:    // a shortcut since this one does not have user's intervention
                     HDetonateWeaponList(map1, wsa.GameSquareListArg);
                     break;
-                case WaitState.DetonateWeapons:
+                case WaitState.DETONATEWEAPONS:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(DetonateWeapons), wsa1);
                     break;
-                case WaitState.DestroyTargets:
+                case WaitState.DESTROYTARGETS:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(DestroyTargets), wsa1);
                     break;
-                case WaitState.MoveStart:
+                case WaitState.MOVE_SETUP:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(MoveSetup), wsa1);
                     break;
-                case WaitState.MoveOneHex:
+                case WaitState.MOVE_HEX:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(MoveHex), wsa1);
                     break;
-                case WaitState.MoveShipSetup:
+                case WaitState.HMOVE_SHIP:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(HMoveShip), wsa1);
                     break;
-                case WaitState.MoveTeleportSetup:
+                case WaitState.HTELEPORT_SHIP:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(HTeleportShip), wsa1);
                     break;
-                case WaitState.Nothing:
-                case WaitState.ShowCurrentBoard:    // no actions required for either of these states
+                case WaitState.NOTHING:
+                case WaitState.SHOW_CURRENT_BOARD:    // no actions required for either of these states
                     break;
                 default:
                     ResultBox.ShowError("Unidentified Wait state " + wsa.CurrentState);
@@ -383,7 +383,7 @@ namespace Tactics
         private void HDetonateWeaponList(BoardUc boardUcArg, List<GameHex> gameSquareListArg)
         {
             WaitStateWithArgList arg = new WaitStateWithArgList(
-                  new WaitStateWithArg(WaitState.DetonateWeapons, true, null, gameSquareListArg));
+                  new WaitStateWithArg(WaitState.DETONATEWEAPONS, true, null, gameSquareListArg));
             HandleWaitState(arg);
         }
 
@@ -497,7 +497,7 @@ namespace Tactics
                     {   "This is the last turn.", "", "Make it count."}, null, false, ResultBox.CenterState.Center);
                 }
                 // Returning false continues any states still queued after EndTurn.
-                Utility.mState = WaitState.ShowCurrentBoard;
+                Utility.mState = WaitState.SHOW_CURRENT_BOARD;
                 return false;
             }
         }
@@ -509,9 +509,9 @@ namespace Tactics
         private void EndGameList()
         {
             WaitStateWithArgList arg = new WaitStateWithArgList(
-                new WaitStateWithArg(WaitState.EndGame),
-                new WaitStateWithArg(WaitState.SetupGameIntro),
-                new WaitStateWithArg(WaitState.ShowCurrentBoard));
+                new WaitStateWithArg(WaitState.ENDGAME),
+                new WaitStateWithArg(WaitState.PREGAME),
+                new WaitStateWithArg(WaitState.SHOW_CURRENT_BOARD));
             HandleWaitState(arg);
         }
 
@@ -557,7 +557,7 @@ namespace Tactics
             }
             SoundManager.StartSound("tkmove1");
             WaitStateWithArg nextState = new WaitStateWithArg(
-                WaitState.MoveOneHex, map1);
+                WaitState.MOVE_HEX, map1);
             // Starts the per-hex loop. map1 travels as OtherArg1 because MoveHex reads the board
             // from there.
             aNextStates.CurrentItems.Add(nextState);
@@ -617,9 +617,9 @@ namespace Tactics
         private void MoveFromToHex(GameHex fromHex, GameHex toHex, WaitStateWithArgList aNextStates)
         {
             aNextStates.Clear();
-            aNextStates.CurrentItems.Add(new WaitStateWithArg(WaitState.MoveShipSetup, fromHex, toHex));
-            aNextStates.CurrentItems.Add(new WaitStateWithArg(WaitState.MoveTeleportSetup, fromHex, toHex));
-            aNextStates.CurrentItems.Add(new WaitStateWithArg(WaitState.MoveOneHex, map1));
+            aNextStates.CurrentItems.Add(new WaitStateWithArg(WaitState.HMOVE_SHIP, fromHex, toHex));
+            aNextStates.CurrentItems.Add(new WaitStateWithArg(WaitState.HTELEPORT_SHIP, fromHex, toHex));
+            aNextStates.CurrentItems.Add(new WaitStateWithArg(WaitState.MOVE_HEX, map1));
             HandleWaitState(aNextStates);
         }
 
@@ -809,9 +809,9 @@ namespace Tactics
                 Utility.Work.Board.Init();
                 Utility.Work.Board.FillWithObjects();
                 Utility.Work.Players.AddItem(
-                    new PlayerItem(Side.Allied, "US/U.K.", new ProductionSlotList()));
+                    new PlayerItem(Side.WHITE, "US/U.K.", new ProductionSlotList()));
                 Utility.Work.Players.AddItem(
-                    new PlayerItem(Side.German, "German", new ProductionSlotList()));
+                    new PlayerItem(Side.BLACK, "German", new ProductionSlotList()));
             }
             else
             {
@@ -821,7 +821,7 @@ namespace Tactics
                     ResultBox.ShowError("No '" + path + "' file to read in");
                     return false;
                 }
-                bool r = Work.ReadFile(path);
+                bool r = Work.ReadFile(path, false);
                 if (!r)
                 {
                     ResultBox.ShowError("StartLoadCommon: Read scn.xml failed");
@@ -861,12 +861,12 @@ namespace Tactics
         /// </summary>
         private void UpdateUnitButtons()
         {
-            bool hasMovingUnit = Work.mMovingUnit != null && Work.Variations.GetType(VariationItem.VType.SkipMove) == null;
+            bool hasMovingUnit = Work.mMovingUnit != null && Work.Variations.GetType(VariationItem.VType.NO_REPAIR) == null;
             if (Work.mMovingUnit == null)
             {
-                Utility.CurCommand = CommandMode.NoCommand;
+                Utility.CurCommand = CommandMode.NONE;
             }
-            MoveUnit.Background = (Utility.CurCommand == CommandMode.Move ? Brushes.Blue : Brushes.Green);
+            MoveUnit.Background = (Utility.CurCommand == CommandMode.MOVE ? Brushes.Blue : Brushes.Green);
             if (hasMovingUnit && MoveUnit.Visibility == Visibility.Hidden)
             {
                 MoveUnit.Visibility = Visibility.Visible;
@@ -876,9 +876,9 @@ namespace Tactics
                 MoveUnit.Visibility = Visibility.Hidden;
             }
 
-            bool hasFireUnit = Work.mMovingUnit != null && Work.Variations.GetType(VariationItem.VType.SkipMove) == null
-                 && Work.Board.IsSideUnitAdjacent(Work.mMovingUnit, Side.German);
-            FireUnit.Background = (Utility.CurCommand == CommandMode.Fire ? Brushes.Blue : Brushes.Green);
+            bool hasFireUnit = Work.mMovingUnit != null && Work.Variations.GetType(VariationItem.VType.NO_REPAIR) == null
+                 && Work.Board.IsSideUnitAdjacent(Work.mMovingUnit, Side.BLACK);
+            FireUnit.Background = (Utility.CurCommand == CommandMode.FIRE ? Brushes.Blue : Brushes.Green);
             if (hasFireUnit && FireUnit.Visibility == Visibility.Hidden)
             {
                 FireUnit.Visibility = Visibility.Visible;
@@ -888,9 +888,9 @@ namespace Tactics
                 FireUnit.Visibility = Visibility.Hidden;
             }
 
-            bool hasRepairUnit = Work.mMovingUnit != null && Work.Variations.GetType(VariationItem.VType.SkipMove) == null
+            bool hasRepairUnit = Work.mMovingUnit != null && Work.Variations.GetType(VariationItem.VType.NO_REPAIR) == null
                  && Work.mMovingUnit.MovePoints == Work.mMovingUnit.MaxMovePoints;
-            RepairUnit.Background = (Utility.CurCommand == CommandMode.Repair ? Brushes.Blue : Brushes.Green);
+            RepairUnit.Background = (Utility.CurCommand == CommandMode.REPAIR ? Brushes.Blue : Brushes.Green);
             if (hasRepairUnit && RepairUnit.Visibility == Visibility.Hidden)
             {
                 RepairUnit.Visibility = Visibility.Visible;
@@ -979,22 +979,22 @@ namespace Tactics
         /// </summary>
         private void MoveUnit_Click(object sender, RoutedEventArgs e)
         {
-            if (Utility.CurCommand == CommandMode.Move)
+            if (Utility.CurCommand == CommandMode.MOVE)
             {
-                Utility.CurCommand = CommandMode.NoCommand;
+                Utility.CurCommand = CommandMode.NONE;
                 return;
             }
-            Utility.CurCommand = CommandMode.Move;
+            Utility.CurCommand = CommandMode.MOVE;
         }
 
         private void FireUnit_Click(object sender, RoutedEventArgs e)
         {
-            if (Utility.CurCommand == CommandMode.Fire)
+            if (Utility.CurCommand == CommandMode.FIRE)
             {
-                Utility.CurCommand = CommandMode.NoCommand;
+                Utility.CurCommand = CommandMode.NONE;
                 return;
             }
-            Utility.CurCommand = CommandMode.Fire;
+            Utility.CurCommand = CommandMode.FIRE;
         }
 
         /// <summary>
@@ -1028,7 +1028,7 @@ namespace Tactics
 
         public void UnselectUnit()
         {
-            Utility.CurCommand = CommandMode.NoCommand;
+            Utility.CurCommand = CommandMode.NONE;
             selectedMessage.Content = "";
             Utility.Work.mMovingUnit = null;
             Utility.Work.Board.SetHighlights(this.map1.gc, true, 0);

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using TacticsLib;
-using TacticsLib.Utility;
+using static TacticsLib.Utility;
 using WpfGameLib;
 
 namespace Tactics
@@ -127,7 +127,7 @@ namespace Tactics
             {
                 bool add = psl.GetType(UnitImage.OtherTypeToString(otherType))?.AmountValue > 0 || ItemType != BUILD_TYPE;
                 // The Nothing and Null members are placeholders and never appear as choices.
-                if (otherType != UnitImage.OtherType.Nothing && add)
+                if (otherType != UnitImage.OtherType.ERROR && add)
                 {
                     selectBox.Items.Add(MakeSelectLine("Other", UnitImage.OtherTypeToString(otherType)));
                 }
@@ -135,7 +135,7 @@ namespace Tactics
             foreach (UnitImage.TopType combatType in Enum.GetValues(typeof(UnitImage.TopType)))
             {
                 bool add = psl.GetType(UnitImage.TopTypeToString(combatType))?.AmountValue > 0 || ItemType != BUILD_TYPE;
-                if (combatType != UnitImage.TopType.Null && add)
+                if (combatType != UnitImage.TopType.ERROR && add)
                 {
                     selectBox.Items.Add(MakeSelectLine("Combat", UnitImage.TopTypeToString(combatType)));
                 }
@@ -143,7 +143,7 @@ namespace Tactics
             foreach (UnitImage.BaseType moveType in Enum.GetValues(typeof(UnitImage.BaseType)))
             {
                 bool add = psl.GetType(UnitImage.BaseTypeToString(moveType))?.AmountValue > 0 || ItemType != BUILD_TYPE;
-                if (moveType != UnitImage.BaseType.Nothing && add)
+                if (moveType != UnitImage.BaseType.ERROR && add)
                 {
                     selectBox.Items.Add(MakeSelectLine("Movement", UnitImage.BaseTypeToString(moveType)));
                 }
@@ -174,7 +174,7 @@ namespace Tactics
                 foreach (UnitImage.BaseType moveType in Enum.GetValues(typeof(UnitImage.BaseType)))
                 {
                     bool add = psl.GetType(UnitImage.BaseTypeToString(moveType))?.AmountValue > 0 || ItemType != BUILD_TYPE;
-                    if (moveType != UnitImage.BaseType.Nothing && add)
+                    if (moveType != UnitImage.BaseType.ERROR && add)
                     {
                         selectBox.Items.Add(MakeSelectLine("Movement", UnitImage.BaseTypeToString(moveType)));
                     }
@@ -185,7 +185,7 @@ namespace Tactics
                 foreach (UnitImage.TopType combatType in Enum.GetValues(typeof(UnitImage.TopType)))
                 {
                     bool add = psl.GetType(UnitImage.TopTypeToString(combatType))?.AmountValue > 0 || ItemType != BUILD_TYPE;
-                    if (combatType != UnitImage.TopType.Null && add)
+                    if (combatType != UnitImage.TopType.ERROR && add)
                     {
                         selectBox.Items.Add(MakeSelectLine("Combat", UnitImage.TopTypeToString(combatType)));
                     }
@@ -196,7 +196,7 @@ namespace Tactics
                 foreach (UnitImage.OtherType otherType in Enum.GetValues(typeof(UnitImage.OtherType)))
                 {
                     bool add = psl.GetType(UnitImage.OtherTypeToString(otherType))?.AmountValue > 0 || ItemType != BUILD_TYPE;
-                    if (otherType != UnitImage.OtherType.Nothing && add)
+                    if (otherType != UnitImage.OtherType.ERROR && add)
                     {
                         selectBox.Items.Add(MakeSelectLine("Other", UnitImage.OtherTypeToString(otherType)));
                     }
@@ -215,8 +215,8 @@ namespace Tactics
             UnitImage.TopType tempTop;
             UnitImage.OtherType tempOther;
             UnitImage.StringToImageType(GetSlotType(), out tempBase, out tempTop, out tempOther);
-            if (tempBase != UnitImage.BaseType.Nothing) moveComponent = tempBase;
-            if (tempTop != UnitImage.TopType.Null) combatComponent = tempTop;
+            if (tempBase != UnitImage.BaseType.ERROR) moveComponent = tempBase;
+            if (tempTop != UnitImage.TopType.ERROR) combatComponent = tempTop;
         }
 
         internal string GetSlotType()
@@ -280,7 +280,7 @@ namespace Tactics
             SetOtherLines();
             UpdateCallerLines();
             UpdateLocalProduction(selectedType, this);
-            ReplaceRectangle(selectedType, UnitImage.FigureSize.Normal, Side.Good);
+            ReplaceRectangle(selectedType, UnitImage.FigureSize.MEDIUM, Side.WHITE);
         }
 
         public void ReplaceRectangle(string aType, UnitImage.FigureSize aSize, Side aOwner)

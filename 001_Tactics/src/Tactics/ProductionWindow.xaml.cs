@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using TacticsLib;
-using TacticsLib.Utility;
+using static TacticsLib.Utility;
 
 namespace Tactics
 {
@@ -19,7 +19,7 @@ namespace Tactics
         public ProductionWindow()
         {
             InitializeComponent();
-            LoadHeaderLabel("None", Side.Good);
+            LoadHeaderLabel("None", Side.WHITE);
         }
 
         public ProductionWindow(Location aLoc, Side aCurSide)
@@ -55,7 +55,7 @@ namespace Tactics
             string name = Work.Board.GetNextUnitName(UnitImage.TopTypeToString(combatComponent));
             int rate = ProductionSlotItem.GetMovementRate(moveComponent);
             // The second name argument is the same name with its spaces removed.
-            gh.AddUnit(moveComponent, combatComponent, TacticsLib.Utility.FigSize, numSp, 100, rate, rate, name, name.Replace(" ", string.Empty), Side.Good);
+            gh.AddUnit(moveComponent, combatComponent, TacticsLib.Utility.FigSize, numSp, 100, rate, rate, name, name.Replace(" ", string.Empty), Side.WHITE);
             // Takes one of each part and the supply cost, then reloads the build rows because the
             // chosen inventory may now be exhausted.
             RemoveComponentsFromInventory(moveComponent, combatComponent, supplyCost);
@@ -66,8 +66,8 @@ namespace Tactics
             // least one was produced.
             List<ResultLine> results = new List<ResultLine>();
             Work.Victory.VictoryArmySize(results);
-            Work.Victory.VictoryBuildUnit(results, UnitImage.TopType.Artillery, UnitImage.BaseType.Motorized, "Motorized Artillery");
-            Work.Victory.VictoryBuildUnit(results, UnitImage.TopType.Infantry, UnitImage.BaseType.Mechanized, "Mechanized Infantry");
+            Work.Victory.VictoryBuildUnit(results, UnitImage.TopType.ARTY, UnitImage.BaseType.WHEEL, "Motorized Artillery");
+            Work.Victory.VictoryBuildUnit(results, UnitImage.TopType.INF, UnitImage.BaseType.TRACK, "Mechanized Infantry");
             if (results.Count > 0) ResultBox.Show("Success", results);
         }
 
@@ -79,7 +79,7 @@ namespace Tactics
             foreach (MiniProductionSlotItem mpsi in mLoc.Slots)
             {
                 ProductionSlotItem psi = pi.SlotsValue.GetType(mpsi.TypeValue);
-                AddSlotToLb(psi, UnitImage.FigureSize.Normal, mCurSide, mpsi.ProductionValue);
+                AddSlotToLb(psi, UnitImage.FigureSize.MEDIUM, mCurSide, mpsi.ProductionValue);
             }
         }
 
@@ -109,7 +109,7 @@ namespace Tactics
             GetSupplyPer(out int supplyAmt, out int supplyPerSp);
             // The supply box and Build button are shown only when both parts are chosen and at
             // least 100 supply is on hand.
-            if (moveComponent == UnitImage.BaseType.Nothing || combatComponent == UnitImage.TopType.Null || supplyAmt < 100)
+            if (moveComponent == UnitImage.BaseType.ERROR || combatComponent == UnitImage.TopType.ERROR || supplyAmt < 100)
             {
                 supplybox.Visibility = System.Windows.Visibility.Hidden;
                 buildBtn.Visibility = System.Windows.Visibility.Hidden;
@@ -124,7 +124,7 @@ namespace Tactics
         private void GetSupplyPer(out int supplyAmt, out int supplyPerSp)
         {
             PlayerItem pi = Work.Players.GetSide(mCurSide);
-            ProductionSlotItem supplies = pi.SlotsValue.GetType(UnitImage.OtherTypeToString(UnitImage.OtherType.Supply));
+            ProductionSlotItem supplies = pi.SlotsValue.GetType(UnitImage.OtherTypeToString(UnitImage.OtherType.SUPPLIES));
             supplyAmt = supplies != null ? supplies.AmountValue : 0;
             GetMoveCombatComponent(out UnitImage.BaseType moveComponent, out UnitImage.TopType combatComponent);
             supplyPerSp = ProductionSlotItem.GetSupplyPerSp(combatComponent, moveComponent);
@@ -150,12 +150,12 @@ namespace Tactics
             foreach (ProductionSlotItem psi in pi.SlotsValue.GetCategoryList("Combat"))
             {
                 if (psi.AmountValue > 0)
-                { AddSlotToBuildLb(psi, UnitImage.FigureSize.Normal, mCurSide); break; }
+                { AddSlotToBuildLb(psi, UnitImage.FigureSize.MEDIUM, mCurSide); break; }
             }
             foreach (ProductionSlotItem psi in pi.SlotsValue.GetCategoryList("Movement"))
             {
                 if (psi.AmountValue > 0)
-                { AddSlotToBuildLb(psi, UnitImage.FigureSize.Normal, mCurSide); break; }
+                { AddSlotToBuildLb(psi, UnitImage.FigureSize.MEDIUM, mCurSide); break; }
             }
         }
 
@@ -187,7 +187,7 @@ namespace Tactics
             PlayerItem pi = Work.Players.GetSide(mCurSide);
             ProductionSlotItem psiMove = pi.SlotsValue.GetType(UnitImage.BaseTypeToString(moveComponent));
             ProductionSlotItem psiCombat = pi.SlotsValue.GetType(UnitImage.TopTypeToString(combatComponent));
-            ProductionSlotItem psiSupply = pi.SlotsValue.GetType(UnitImage.OtherTypeToString(UnitImage.OtherType.Supply));
+            ProductionSlotItem psiSupply = pi.SlotsValue.GetType(UnitImage.OtherTypeToString(UnitImage.OtherType.SUPPLIES));
             if (psiMove == null || psiMove.AmountValue < 1) { ResultBox.ShowError("No movement component to decrement."); return; }
             psiMove.AmountValue--;
             if (psiCombat == null || psiCombat.AmountValue < 1) { ResultBox.ShowError("No combat component to decrement."); return; }
@@ -203,8 +203,8 @@ namespace Tactics
         {
             // Defaults are set first because EnableDisableBuild ignores the returned message and
             // checks only these values.
-            moveComponent = UnitImage.BaseType.Nothing;
-            combatComponent = UnitImage.TopType.Null;
+            moveComponent = UnitImage.BaseType.ERROR;
+            combatComponent = UnitImage.TopType.ERROR;
             // Returns null only when both parts were found. Otherwise it returns a message
             // suitable for showing to the player.
             if (buildLb.Children.Count < 2) return "Need a move component and a combat component to build a unit.";
@@ -215,7 +215,7 @@ namespace Tactics
             if (psuc1 == null || psuc2 == null) return "Unable to find both component slots.";
             psuc1.UpdateComponent(ref moveComponent, ref combatComponent);
             psuc2.UpdateComponent(ref moveComponent, ref combatComponent);
-            if (moveComponent == UnitImage.BaseType.Nothing || combatComponent == UnitImage.TopType.Null) return "Unable to find both components.";
+            if (moveComponent == UnitImage.BaseType.ERROR || combatComponent == UnitImage.TopType.ERROR) return "Unable to find both components.";
             return null;
         }
     }

@@ -102,7 +102,7 @@ namespace Tactics
             var side = Utility.Work.Players.GetCurrentSide();
 
             var rsi = Utility.Work.Players.GetCurrentItem();
-            ProductionSlotItem psi = rsi.SlotsValue.GetType(UnitImage.OtherTypeToString(UnitImage.OtherType.Supplies));
+            ProductionSlotItem psi = rsi.SlotsValue.GetType(UnitImage.OtherTypeToString(UnitImage.OtherType.SUPPLIES));
             if (psi != null)
             {
                 psi.AmountValue -= supplyCost;                
