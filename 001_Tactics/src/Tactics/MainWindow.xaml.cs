@@ -248,7 +248,7 @@ namespace Tactics
         }
 
         /// <summary>
-        /// Returns true when the caller must stop. A New Game request outside ShowCurrentBoard,
+        /// Returns true when the caller must stop. A New Game request outside SHOW_CURRENT_BOARD,
         /// such as during a move or detonation chain, runs the end-game and intro screens instead
         /// of starting a game. Loading a game always proceeds.
         /// </summary>
@@ -283,9 +283,9 @@ namespace Tactics
         }
 
         /// <summary>
-        /// Dispatches the first state in the list. An empty list falls back to ShowCurrentBoard, so
+        /// Dispatches the first state in the list. An empty list falls back to SHOW_CURRENT_BOARD, so
         /// every chain of states ends with the board shown and Utility.mState set to
-        /// ShowCurrentBoard. SetupMainPanel depends on that.
+        /// SHOW_CURRENT_BOARD. SetupMainPanel depends on that.
         /// </summary>
         public void HandleWaitState(object aArg)
         {
@@ -316,7 +316,7 @@ namespace Tactics
                 case WaitState.STARTGAME:
                     WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(StartGame), wsa1);
                     break;
-                // This state and DestroyListStart do not go through WaitPopper. Each one builds a
+                // This state and HDETONATEWEAPONLIST do not go through WaitPopper. Each one builds a
                 // new list and handles that, so the list passed in is not continued here.
                 case WaitState.ENDGAMELIST:    // a shortcut since this one does not have user's intervention
                     EndGameList();
@@ -503,7 +503,7 @@ namespace Tactics
         }
 
         /// <summary>
-        /// Clears the panel, shows the intro, then settles in ShowCurrentBoard, which lets the next
+        /// Clears the panel, shows the intro, then settles in SHOW_CURRENT_BOARD, which lets the next
         /// New Game start a game.
         /// </summary>
         private void EndGameList()
@@ -517,7 +517,7 @@ namespace Tactics
 
         /// <summary>
         /// Checks the selection and builds mHexPath. On any failure the queued states are cleared
-        /// and false is returned, so the chain falls through to ShowCurrentBoard. A hex that
+        /// and false is returned, so the chain falls through to SHOW_CURRENT_BOARD. A hex that
         /// already has three or more units counts as full.
         /// </summary>
         bool MoveSetup(WaitStateWithArg wa, WaitStateWithArgList aNextStates)
@@ -612,7 +612,7 @@ namespace Tactics
 
         /// <summary>
         /// Replaces whatever was queued with ship movement, placement into the new hex, then
-        /// another MoveOneHex. Repeating this drives the move until the path runs out.
+        /// another MOVE_HEX. Repeating this drives the move until the path runs out.
         /// </summary>
         private void MoveFromToHex(GameHex fromHex, GameHex toHex, WaitStateWithArgList aNextStates)
         {
@@ -637,7 +637,7 @@ namespace Tactics
         /// <summary>
         /// The unit is taken off the canvas before it leaves fromHex, and the target canvas is
         /// cleared before the unit is added. SetImages runs before AddToCanvas so the redraw
-        /// includes the arrival. Returns false to go on to the next MoveOneHex.
+        /// includes the arrival. Returns false to go on to the next MOVE_HEX.
         /// </summary>
         bool HTeleportShip(WaitStateWithArg wa, WaitStateWithArgList aNextStates)
         {
@@ -855,7 +855,7 @@ namespace Tactics
         }
 
         /// <summary>
-        /// The SkipMove variation hides all three command buttons. Fire also needs an adjacent
+        /// The NO_REPAIR variation hides all three command buttons. Fire also needs an adjacent
         /// German unit. Repair is offered only while the unit still has all its move points. A blue
         /// background marks the active command.
         /// </summary>

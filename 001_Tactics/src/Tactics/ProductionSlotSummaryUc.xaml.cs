@@ -126,7 +126,7 @@ namespace Tactics
             foreach (UnitImage.OtherType otherType in Enum.GetValues(typeof(UnitImage.OtherType)))
             {
                 bool add = psl.GetType(UnitImage.OtherTypeToString(otherType))?.AmountValue > 0 || ItemType != BUILD_TYPE;
-                // The Nothing and Null members are placeholders and never appear as choices.
+                // The ERROR members are placeholders and never appear as choices.
                 if (otherType != UnitImage.OtherType.ERROR && add)
                 {
                     selectBox.Items.Add(MakeSelectLine("Other", UnitImage.OtherTypeToString(otherType)));
