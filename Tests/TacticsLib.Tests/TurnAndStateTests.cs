@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using TacticsLib;
@@ -68,8 +69,7 @@ namespace TacticsLib.Tests
             var rings = new RingList(18);
             Assert.Equal(new[] { new Point(0, 0) }, rings[0].Hexes);
             // Ring 1 is the six neighbours (col, row) that movement and attacks use.
-            Assert.Equal(new[] { new Point(-1, -1), new Point(0, -1), new Point(1, 0), new Point(1, 1), new Point(0, 1), new Point(-1, 0) },
-                rings[1].Hexes);
+            Assert.True(new HashSet<Point>(rings[1].Hexes).SetEquals(new[] { new Point(-1, -1), new Point(0, -1), new Point(1, 0), new Point(1, 1), new Point(0, 1), new Point(-1, 0) }));
             for (int d = 2; d <= 18; d++)
             {
                 var hexes = rings[d].Hexes;

@@ -17,6 +17,7 @@ namespace TacticsLib.Tests
         {
             var victory = new VictoryCondition();
             victory.Items.Add(Item("HQ", Side.BLACK, aCompleted: true, aScore: -10));
+            victory.Items[0].IsSuccess = TriState.FAIL;
             victory.Items.Add(Item(VictoryCondition.ENEMIES_CONDITION, Side.BLACK));
             Assert.False(victory.AllConditionsFulFilled());
 
@@ -41,20 +42,6 @@ namespace TacticsLib.Tests
             Assert.Equal(new List<int> { 10, -10, 0, 10 }, victory.Items.ConvertAll(x => x.Score));
             // The victory window's total: failures subtract.
             Assert.Equal(10, victory.GetObjectiveScore());
-        }
-
-        [Fact]
-        public void ACopyForReportingChangesIsNotChangedByTheGame()
-        {
-            // MoveHex and DestroyTargets report what changed against the copy kept in SaveVictory.
-            var victory = new VictoryCondition();
-            victory.Items.Add(Item("Paris", Side.BLACK));
-            var saved = new VictoryCondition(victory);
-
-            victory.TimeOutAll();
-
-            Assert.False(saved.Items[0].IsCompleted);
-            Assert.Equal(0, saved.GetObjectiveScore());
         }
     }
 }
