@@ -48,10 +48,10 @@ namespace WpfGameLib
         /// </summary>
         public SpriteAnimatedSequenceImage(string aSheetPath, string aStillPath, string aName, int aSheetRows, int aSheetCols,
             TimeSpan aDuration, int aFrameSize, int aRepeat, bool aForever)
-            : this(new Rectangle { Width = aFrameSize, Height = aFrameSize, Fill = new ImageBrush(LoadImage(aStillPath)) })
+            : this(RectCanvas.CreateImageRectangle(LoadImage(aStillPath), aName, aName))
         {
-            Rect.Name = RectCanvas.ToElementName(aName);
-            Name = Rect.Name;
+            Rect.Width = aFrameSize;
+            Rect.Height = aFrameSize;
             mSheetLength = TimeSpan.FromTicks(aDuration.Ticks * Math.Max(1, aRepeat));
         }
 
