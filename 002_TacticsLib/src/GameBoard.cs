@@ -237,12 +237,12 @@ namespace TacticsLib
 
     /// <summary>
     /// True only when the destination is one of the unit's neighbouring hexes and holds a unit of
-    /// another faction.
+    /// another faction; false when there is no destination.
     /// </summary>
     public bool IsAdjacentEnemy(UnitItem aMovingUnit, GameHex aDestinationHex)
     {
       List<GameHex> adjacentHexesToUnit = this.GetAdjacentHexesToUnit(aMovingUnit);
-      if (adjacentHexesToUnit == null)
+      if (adjacentHexesToUnit == null || aDestinationHex == null)
         return false;
       Utility.Faction faction = Utility.SideToFaction(aMovingUnit.Owner);
       foreach (GameHex gameHex in adjacentHexesToUnit)

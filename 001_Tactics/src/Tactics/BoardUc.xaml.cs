@@ -259,6 +259,8 @@ namespace Tactics
             // 999 is returned on every rejection; callers use moveCost only when the move is
             // valid.
             moveCost = 999;
+            // A rejection before the destination is chosen leaves none, so no earlier one is reused.
+            Work.mDestinationHex = null;
             if (Work.mMovingUnit == null)
             {
                 errmsg = "No unit selected.";
