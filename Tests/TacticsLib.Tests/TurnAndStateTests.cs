@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
+using System.Xml.Linq;
 using TacticsLib;
 using Xunit;
 using static TacticsLib.Utility;
@@ -22,6 +25,23 @@ namespace TacticsLib.Tests
             Assert.Equal("US/UK", current.NameValue);
             Assert.Equal(Side.BLACK, players.GetSide(Side.BLACK).SideValue);
             Assert.Null(players.GetSide(Side.OTHER));
+        }
+
+        [Fact]
+        public void TheStandardGamesReinforcementArrivesBesideAnEmptyParisForTheComputerToMoveIn()
+        {
+            // scn.xml is copied beside the tests.
+            var level = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "scn.xml"));
+            var hexes = level.Descendants("GameHex").ToDictionary(h => new Point((int)h.Element("Col"), (int)h.Element("Row")));
+            var paris = hexes.Values.Single(h => (string)h.Element("Loc")?.Element("Name") == "Paris");
+            var reinforcement = level.Descendants("EventItem").Single(e => (string)e.Element("ETypeValue") == "ADDUNIT");
+            // EventList reads StringArg1 as the column and StringArg2 as the row.
+            var arrival = new Point((int)reinforcement.Element("StringArg1Value"), (int)reinforcement.Element("StringArg2Value"));
+
+            // ComputerPlayerTurn moves a unit that is not in a city into a neighbouring city with no units.
+            Assert.Null(hexes[arrival].Element("Loc"));
+            Assert.Contains(new Point((int)paris.Element("Col") - arrival.X, (int)paris.Element("Row") - arrival.Y), new RingList(1)[1].Hexes);
+            Assert.Empty(paris.Element("Units").Elements());
         }
 
         [Fact]

@@ -170,6 +170,9 @@ namespace Tactics
             foreach (Side cSide in sideList)
             {
                 logger.Info("endTurnBtn_Click:2: side=" + cSide);
+                // The computer side's units get their move points back before its round, as the
+                // player's side does in EndTurnState.
+                Utility.Work.Board.RestoreSideMovePoints(cSide, map1.gc);
                 // AttackEnemy is passed as a callback so the computer player's attacks go through
                 // the board control.
                 ComputerPlayerTurn ci = new ComputerPlayerTurn(map1, HandleWaitState, AttackEnemy);
