@@ -351,12 +351,13 @@ namespace TacticsLib
 
         /// <summary>
         /// Centers the explosion on the hex. Example: with a 100-pixel-wide sprite and an X
-        /// adjustment of 110, the sprite's left edge is placed at x + 110 - 50.
+        /// adjustment of 110, the sprite's left edge is placed at x + 110 - 50. Like the hex, it
+        /// gets the map offset as a transform alone.
         /// </summary>
         public void AddExplosionToCanvas(RectCanvas aCanvas)
         {
             int x, y, adjX, adjY;
-            GetStartXyNonTransform(out x, out y);
+            GetStartXy(out x, out y);
             AdjustToCenter(out adjX, out adjY);
             int width = (int)(mEnhancementImage2 != null ? mEnhancementImage2.GetWidth() : 0);
             x = x + (adjX) - width/2;

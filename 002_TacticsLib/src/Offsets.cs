@@ -78,7 +78,7 @@ namespace TacticsLib
             Base2X = -5620;
             Base2Y = -800;
             Base4X = -12000;
-            Base4Y = -12000;
+            Base4Y = -2000;
             GridCenter = new Point(695, 375);
             BackScaleFactor = 1.0;
             BackOffsetX = 2500;

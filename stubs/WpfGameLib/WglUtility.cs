@@ -16,15 +16,16 @@ namespace WpfGameLib
 
         /// <summary>
         /// Moves an element by the map offset at the map's scale; unless aTranslateOnly, the element
-        /// is scaled as well.
+        /// is scaled about its centre as well, as the map is centred on the grid centre.
         /// </summary>
         public static Transform CreateRenderTransform(UIElement aElement, double aScale, double aOffsetX, double aOffsetY, bool aTranslateOnly)
         {
             var move = new TranslateTransform(aOffsetX * aScale, aOffsetY * aScale);
             if (aTranslateOnly)
                 return move;
+            var element = (FrameworkElement)aElement;
             var both = new TransformGroup();
-            both.Children.Add(new ScaleTransform(aScale, aScale));
+            both.Children.Add(new ScaleTransform(aScale, aScale, element.Width / 2, element.Height / 2));
             both.Children.Add(move);
             return both;
         }

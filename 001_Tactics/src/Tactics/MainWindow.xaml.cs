@@ -831,6 +831,12 @@ namespace Tactics
                     return false;
                 }
                 var pi = Utility.Work.Players;
+                // The figure size follows the loaded scale as GetBaseXYbyScale reads it, and the
+                // background takes the loaded offsets.
+                double scale = Utility.Work.Offset.BackScaleFactor;
+                Utility.FigSize = scale > 3.9 && scale < 4.1 ? UnitImage.FigureSize.LARGE
+                    : scale > 1.9 && scale < 2.1 ? UnitImage.FigureSize.MEDIUM : UnitImage.FigureSize.SMALL;
+                Utility.Work.Offset.SetRenderTransform(false);
                 Utility.Work.Board.SetImages();
             }
             map1.AddCanvas();
