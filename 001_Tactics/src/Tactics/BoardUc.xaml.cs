@@ -348,8 +348,8 @@ namespace Tactics
             if (AdjustmentByMouseQuadrant(out int xAdj, out int yAdj))
             {
                 AdjustPosition(10 * xAdj, 10 * yAdj,
-                        -Utility.mBackground.Width + gc.Width - 20.0, 0,
-                        -Utility.mBackground.Height + gc.Height - 20.0 , 0);
+                        -Utility.mBackground.Width * Work.Offset.BackScaleFactor + gc.Width - 20.0, 0,
+                        -Utility.mBackground.Height * Work.Offset.BackScaleFactor + gc.Height - 20.0 , 0);
             }
         }
         /// <summary>
@@ -417,8 +417,19 @@ namespace Tactics
             return false;
         }
 
+        /// <summary>
+        /// The limits are for the map's top-left corner on the control. A step that would take
+        /// it further out of them is not taken.
+        /// </summary>
         private void AdjustPosition(int aXInc, int aYInc, double aXMin, double aXMax, double aYMin, double aYMax)
         {
+            double scale = Work.Offset.BackScaleFactor;
+            double left = Work.Offset.GridCenter.X + scale * (Work.Offset.BackOffsetX + aXInc - Utility.mBackground.Width / 2);
+            double top = Work.Offset.GridCenter.Y + scale * (Work.Offset.BackOffsetY + aYInc - Utility.mBackground.Height / 2);
+            if ((aXInc < 0 && left < aXMin) || (aXInc > 0 && left > aXMax))
+                aXInc = 0;
+            if ((aYInc < 0 && top < aYMin) || (aYInc > 0 && top > aYMax))
+                aYInc = 0;
             Work.Offset.AdjustOffset(aXInc, aYInc);
             AdjustPositionFromMap();
         }

@@ -197,7 +197,7 @@ namespace Tactics
         private void AddUnitImage(Grid aGrid, UnitItem aUnit)
         {
             int clientwidth = (int)aGrid.Width;
-            int clientheight = (int)aGrid.RowDefinitions[0].Height.Value;
+            int clientheight = (int)aGrid.RowDefinitions[1].Height.Value;
             string err;
             RectCanvas gc2 = new RectCanvas() { Width = (double)clientwidth, Height = (double)clientheight };
 

@@ -693,7 +693,10 @@ namespace Tactics
 		};
                     break;
             }
-            StartLoadCommon(fileName);
+            if (!StartLoadCommon(fileName))
+            {
+                return;
+            }
             // Must follow StartLoadCommon, which replaces Utility.Work.
             Utility.Work.Variations = VariationList.CreateVariationsByGameNumber();
             Utility.Work.Board.SetHexNumbers();

@@ -280,7 +280,7 @@ namespace Tactics
             SetOtherLines();
             UpdateCallerLines();
             UpdateLocalProduction(selectedType, this);
-            ReplaceRectangle(selectedType, UnitImage.FigureSize.MEDIUM, Side.WHITE);
+            ReplaceRectangle(selectedType, UnitImage.FigureSize.MEDIUM, mCurSide);
         }
 
         public void ReplaceRectangle(string aType, UnitImage.FigureSize aSize, Side aOwner)

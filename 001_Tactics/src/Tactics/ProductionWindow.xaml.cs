@@ -55,7 +55,7 @@ namespace Tactics
             string name = Work.Board.GetNextUnitName(UnitImage.TopTypeToString(combatComponent));
             int rate = ProductionSlotItem.GetMovementRate(moveComponent);
             // The second name argument is the same name with its spaces removed.
-            gh.AddUnit(moveComponent, combatComponent, TacticsLib.Utility.FigSize, numSp, 100, rate, rate, name, name.Replace(" ", string.Empty), Side.WHITE);
+            gh.AddUnit(moveComponent, combatComponent, TacticsLib.Utility.FigSize, numSp, 100, rate, rate, name, name.Replace(" ", string.Empty), mCurSide);
             // Takes one of each part and the supply cost, then reloads the build rows because the
             // chosen inventory may now be exhausted.
             RemoveComponentsFromInventory(moveComponent, combatComponent, supplyCost);

@@ -75,6 +75,12 @@ namespace Tactics
                 CommonLib.ResultBox.ShowError("This would require " + rcost + " supplies, which is more than you have.");
                 return;
             }
+            int maxRepair = GetMaxRepair(mUnit.Strength, mUnit.MaxStrength, supplies, supPerSp);
+            if (str > maxRepair)
+            {
+                CommonLib.ResultBox.ShowError("At most " + maxRepair + " strength can be added.");
+                return;
+            }
 
             DropSupplies(rcost);
 
