@@ -380,9 +380,11 @@ namespace TacticsLib
         {
             try
             {
-                StreamWriter xmlOut = new StreamWriter(fileName);
-                xmlOut.Write(ToXML());
-                xmlOut.Close();
+                using (StreamWriter xmlOut = new StreamWriter(fileName))
+                {
+                    xmlOut.Write(ToXML());
+                    xmlOut.Close();
+                }
             }
             catch (Exception e)
             {

@@ -93,9 +93,13 @@ namespace TacticsLib
       this.mHexes[10][7].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.ARTY, Utility.FigSize, 30, 30, 0, 0, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.BLACK);
       ++num1;
       this.mHexes[9][5].AddLocation("Cherbourg", Utility.FigSize, "loc" + (object) num1, Utility.Side.BLACK, new MiniProductionSlotList());
+      ++num1;
       this.mHexes[9][9].AddLocation("LeHarve", Utility.FigSize, "loc" + (object) num1, Utility.Side.BLACK, new MiniProductionSlotList());
+      ++num1;
       this.mHexes[7][11].AddLocation("Calais", Utility.FigSize, "loc" + (object) num1, Utility.Side.BLACK, new MiniProductionSlotList());
+      ++num1;
       this.mHexes[11][1].AddLocation("Brest", Utility.FigSize, "loc" + (object) num1, Utility.Side.BLACK, new MiniProductionSlotList());
+      ++num1;
       this.mHexes[11][14].AddLocation("Paris", Utility.FigSize, "loc" + (object) num1, Utility.Side.BLACK, new MiniProductionSlotList());
     }
 

@@ -197,9 +197,11 @@ namespace TacticsLib
         {
             try
             {
-                StreamWriter sw = new StreamWriter(fileName);
-                sw.Write(ToXML());
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(fileName))
+                {
+                    sw.Write(ToXML());
+                    sw.Close();
+                }
             }
             catch (Exception exc)
             {

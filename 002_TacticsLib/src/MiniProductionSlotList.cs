@@ -71,11 +71,11 @@ namespace TacticsLib {
     /// as a failure.
     /// </summary>
     public void Set(MiniProductionSlotList aFrom) {
+      mCurIdx = aFrom.mCurIdx;
       mTheList = new List<MiniProductionSlotItem>();
       foreach (MiniProductionSlotItem aItem in aFrom.mTheList) {
         mTheList.Add(new MiniProductionSlotItem(aItem));
       }
-      mCurIdx = aFrom.mCurIdx;
     }
     /// <summary>
     /// Stores a new item built from the argument, not the argument itself.
@@ -252,9 +252,10 @@ namespace TacticsLib {
     /// <returns>Returns true if writing succeeded.</returns>
     public bool WriteFile(String fileName) {
       try {
-        StreamWriter file = new StreamWriter(fileName);
-        file.Write(ToXML());
-        file.Close();
+        using (StreamWriter file = new StreamWriter(fileName)) {
+          file.Write(ToXML());
+          file.Close();
+        }
       } catch (Exception ex) {
         // Any failure, including one thrown by ToXML, is turned into a false return here.
         logger.Info("WriteFile: Got exception '" + ex.ToString() + "'");
@@ -269,9 +270,11 @@ namespace TacticsLib {
     /// <returns>Returns true if the reading was successful.</returns>
     public bool ReadFile(String fileName) {
       try {
-        StreamReader file = new StreamReader(fileName);
-        string xml = file.ReadToEnd();
-        file.Close();
+        string xml;
+        using (StreamReader file = new StreamReader(fileName)) {
+          xml = file.ReadToEnd();
+          file.Close();
+        }
         // An empty file gives a null list, and Set then throws, which ends in false.
         MiniProductionSlotList aList = FromXML(xml);
         Set(aList);

@@ -95,13 +95,13 @@ namespace TacticsLib
         }
         public void Set(PlayerList aFrom)
         {
+            mCurIdx = aFrom.mCurIdx;
             mTheList = new List<PlayerItem>();
             foreach (PlayerItem lPlayerItem in aFrom.mTheList)
             {
                 PlayerItem lItem = new PlayerItem(lPlayerItem);
                 mTheList.Add(lItem);
             }
-            mCurIdx = aFrom.mCurIdx;
             mHeader = aFrom.mHeader;
         }
 
@@ -117,7 +117,7 @@ namespace TacticsLib
         }
         public PlayerItem GetItem(int idx)
         {
-            if (idx >= mTheList.Count) { return null; }
+            if (idx < 0 || idx >= mTheList.Count) { return null; }
             return mTheList[idx];
         }
         public bool RemoveAt(int aIdx)

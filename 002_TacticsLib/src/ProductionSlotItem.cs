@@ -271,9 +271,11 @@ namespace TacticsLib
         {
             try
             {
-                StreamWriter outFile = new StreamWriter(fileName);
-                outFile.Write(ToXML());
-                outFile.Close();
+                using (StreamWriter outFile = new StreamWriter(fileName))
+                {
+                    outFile.Write(ToXML());
+                    outFile.Close();
+                }
             }
             catch (Exception e)
             {

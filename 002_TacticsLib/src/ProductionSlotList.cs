@@ -127,12 +127,12 @@ namespace TacticsLib
         /// </summary>
         public void Set(ProductionSlotList aFrom)
         {
+            mCurIdx = aFrom.mCurIdx;
             mTheList = new List<ProductionSlotItem>();
             foreach (ProductionSlotItem i in aFrom.mTheList)
             {
                 mTheList.Add(new ProductionSlotItem(i));
             }
-            mCurIdx = aFrom.mCurIdx;
         }
 
         //
@@ -438,9 +438,11 @@ namespace TacticsLib
         {
             try
             {
-                StreamWriter outFile = new StreamWriter(fileName);
-                outFile.Write(ToXML());
-                outFile.Close();
+                using (StreamWriter outFile = new StreamWriter(fileName))
+                {
+                    outFile.Write(ToXML());
+                    outFile.Close();
+                }
             }
             catch (Exception e)
             {

@@ -45,6 +45,8 @@ namespace TacticsLib {
       // The list is reset first, so events from an earlier game never carry over.
       aEvents.Reset();
       List<EventSort> startEvents; List<EventSort> fges = FirstGameEvents(out startEvents);
+      // The start events (the Paris objective) go first.
+      fges.InsertRange(0, startEvents);
       int i, turn = 1;
       for (i = 0; i < fges.Count; i++) {
         // The turn resets to 1 on every pass, so each first-game event starts on turn 1.

@@ -322,7 +322,7 @@ namespace TacticsLib
 						case Utility.Side.BLACK:
 							return (aSize == FigureSize.SMALL || aSize == FigureSize.MEDIUM) ? "topInfSmBlk" : "topInfMedBlk";
 						default:
-							return (aSize == FigureSize.SMALL || aSize == FigureSize.MEDIUM) ? "topArtySm" : "topArty";
+							return (aSize == FigureSize.SMALL || aSize == FigureSize.MEDIUM) ? "topInfSm" : "topInf";
 					}
 				#endregion INF top
 				#region default top

@@ -61,8 +61,7 @@ namespace TacticsLib
     #region Public methods
 
     /// <summary>
-    /// The explicit numbers fix each member's integer value, as in the "mType = 2" text that
-    /// UpdateSample logs for NO_LOCATION_OWNER.
+    /// The explicit numbers fix each member's integer value.
     /// </summary>
     public enum VType
     {
@@ -404,8 +403,8 @@ namespace TacticsLib
     public bool UpdateSample()
     {
       // This always returns true.
-      logger.Info("UpdateSample:1: mType = 2");
-      mType = VariationItem.VType.NO_LOCATION_OWNER;
+      logger.Info("UpdateSample:1: mType = NO_REPAIR");
+      mType = VariationItem.VType.NO_REPAIR;
       return true;
     }
 

@@ -170,13 +170,13 @@ namespace TacticsLib
         /// <param name="aFrom">item to copy.</param>
         public void Set(VariationList aFrom)
         {
-            // The list is replaced before aFrom is read, so a null aFrom leaves this object with
-            // an empty list when the exception is thrown.
+            // aFrom is read before the list is replaced, so a null aFrom throws and leaves this
+            // object unchanged.
+            mCurIdx = aFrom.mCurIdx;
+            mGameNumber = aFrom.mGameNumber;
             mTheList = new List<VariationItem>();
             foreach (VariationItem v in aFrom.mTheList)
                 mTheList.Add(new VariationItem(v));
-            mCurIdx = aFrom.mCurIdx;
-            mGameNumber = aFrom.mGameNumber;
         }//* Set()
 
         /// <summary>

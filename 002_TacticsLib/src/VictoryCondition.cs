@@ -262,9 +262,11 @@ namespace TacticsLib
         {
             try
             {
-                System.IO.StreamWriter file = new System.IO.StreamWriter(fileName);
-                file.Write(ToXML());
-                file.Close();
+                using (System.IO.StreamWriter file = new System.IO.StreamWriter(fileName))
+                {
+                    file.Write(ToXML());
+                    file.Close();
+                }
             }
             catch (Exception ex)
             {

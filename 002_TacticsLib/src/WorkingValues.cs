@@ -145,9 +145,11 @@ namespace TacticsLib
         {
             try
             {
-                var sw = new StreamWriter(fileName);
-                sw.Write(ToXML());
-                sw.Close();
+                using (var sw = new StreamWriter(fileName))
+                {
+                    sw.Write(ToXML());
+                    sw.Close();
+                }
             }
             catch (Exception e)
             {
@@ -162,9 +164,12 @@ namespace TacticsLib
         {
             try
             {
-                var sw = new StreamReader(fileName);
-                var buf = sw.ReadToEnd();
-                sw.Close();
+                string buf;
+                using (var sw = new StreamReader(fileName))
+                {
+                    buf = sw.ReadToEnd();
+                    sw.Close();
+                }
                 var workValues = FromXML(buf);
 
                 // FromXML returns null for empty file content, so Set then dereferences null; the

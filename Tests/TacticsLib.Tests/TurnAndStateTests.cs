@@ -18,6 +18,7 @@ namespace TacticsLib.Tests
             // As MainWindow.EndTurnAction finds the stores to produce into.
             var players = PlayerList.CreatePlayers();
             Assert.Equal(Side.UNKNOWN, players.GetCurrentSide());
+            Assert.Null(players.GetItem(players.CurIdxValue));
 
             players.CurIdxValue = 0;
             var current = players.GetSide(players.GetCurrentSide());
