@@ -26,15 +26,12 @@ namespace TacticsLib
     public GameBoard(GameBoard aFrom)
     {
       this.mHexes = new List<List<GameHex>>();
-      foreach (List<GameHex> list1 in aFrom.mHexes)
+      foreach (List<GameHex> fromRow in aFrom.mHexes)
       {
-        List<GameHex> list2 = new List<GameHex>();
-        foreach (GameHex maFrom in list1)
-        {
-          GameHex gameHex = new GameHex(maFrom);
-          list2.Add(gameHex);
-        }
-        this.mHexes.Add(list2);
+        List<GameHex> row = new List<GameHex>();
+        foreach (GameHex fromHex in fromRow)
+          row.Add(new GameHex(fromHex));
+        this.mHexes.Add(row);
       }
     }
 
@@ -45,16 +42,15 @@ namespace TacticsLib
     /// </summary>
     public void Init()
     {
-      int index1;
-      long num = 1;
-      for (index1 = 0; index1 < 13; ++index1)
+      long id = 1;
+      for (int row = 0; row < 13; ++row)
       {
         List<GameHex> gameHexList = new List<GameHex>();
         this.mHexes.Add(gameHexList);
-        for (int index2 = 0; index2 < 17; ++index2)
+        for (int col = 0; col < 17; ++col)
         {
-          gameHexList.Add(new GameHex(index1, index2, Utility.FigSize, num, GameHex.TerrainType.CLEAR, Utility.Side.OTHER));
-          ++num;
+          gameHexList.Add(new GameHex(row, col, Utility.FigSize, id, GameHex.TerrainType.CLEAR, Utility.Side.OTHER));
+          ++id;
         }
       }
     }
@@ -65,50 +61,50 @@ namespace TacticsLib
     /// </summary>
     public void FillWithObjects()
     {
-      int num = 1;
-      this.mHexes[3][0].AddUnit(UnitImage.BaseType.HORSE, UnitImage.TopType.INF, Utility.FigSize, 100, 100, 2, 2, "1st Horse", "unit" + (object) num, Utility.Side.WHITE);
-      int num1 = num + 1;
-      this.mHexes[3][3].AddUnit(UnitImage.BaseType.TRACK, UnitImage.TopType.TANK, Utility.FigSize, 75, 100, 3, 3, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.WHITE);
-      ++num1;
-      this.mHexes[6][6].AddLocation("London", Utility.FigSize, "loc" + (object) num1, Utility.Side.WHITE, new MiniProductionSlotList());
-      ++num1;
-      this.mHexes[6][6].AddUnit(UnitImage.BaseType.TRACK, UnitImage.TopType.INF, Utility.FigSize, 50, 50, 3, 3, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.WHITE);
-      ++num1;
-      this.mHexes[6][6].AddUnit(UnitImage.BaseType.FOOT, UnitImage.TopType.INF, Utility.FigSize, 100, 100, 1, 1, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.WHITE);
-      ++num1;
-      this.mHexes[6][6].AddUnit(UnitImage.BaseType.WHEEL, UnitImage.TopType.ARTY, Utility.FigSize, 100, 100, 2, 2, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.WHITE);
-      ++num1;
-      this.mHexes[7][6].AddUnit(UnitImage.BaseType.TRACK, UnitImage.TopType.ARTY, Utility.FigSize, 100, 100, 3, 3, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.WHITE);
-      ++num1;
-      this.mHexes[11][1].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.ARTY, Utility.FigSize, 30, 30, 0, 0, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.BLACK);
-      ++num1;
-      this.mHexes[9][5].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.ARTY, Utility.FigSize, 30, 30, 0, 0, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.BLACK);
-      ++num1;
-      this.mHexes[7][11].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.TANK, Utility.FigSize, 30, 30, 2, 2, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.BLACK);
-      ++num1;
-      this.mHexes[9][9].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.ARTY, Utility.FigSize, 30, 30, 0, 0, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.BLACK);
-      ++num1;
-      this.mHexes[10][7].AddUnit(UnitImage.BaseType.FOOT, UnitImage.TopType.INF, Utility.FigSize, 30, 30, 1, 1, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.BLACK);
-      ++num1;
-      this.mHexes[10][7].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.ARTY, Utility.FigSize, 30, 30, 0, 0, "unit" + (object) num1, "unit" + (object) num1, Utility.Side.BLACK);
-      ++num1;
-      this.mHexes[9][5].AddLocation("Cherbourg", Utility.FigSize, "loc" + (object) num1, Utility.Side.BLACK, new MiniProductionSlotList());
-      ++num1;
-      this.mHexes[9][9].AddLocation("LeHarve", Utility.FigSize, "loc" + (object) num1, Utility.Side.BLACK, new MiniProductionSlotList());
-      ++num1;
-      this.mHexes[7][11].AddLocation("Calais", Utility.FigSize, "loc" + (object) num1, Utility.Side.BLACK, new MiniProductionSlotList());
-      ++num1;
-      this.mHexes[11][1].AddLocation("Brest", Utility.FigSize, "loc" + (object) num1, Utility.Side.BLACK, new MiniProductionSlotList());
-      ++num1;
-      this.mHexes[11][14].AddLocation("Paris", Utility.FigSize, "loc" + (object) num1, Utility.Side.BLACK, new MiniProductionSlotList());
+      int id = 1;
+      this.mHexes[3][0].AddUnit(UnitImage.BaseType.HORSE, UnitImage.TopType.INF, Utility.FigSize, 100, 100, 2, 2, "1st Horse", "unit" + id, Utility.Side.WHITE);
+      ++id;
+      this.mHexes[3][3].AddUnit(UnitImage.BaseType.TRACK, UnitImage.TopType.TANK, Utility.FigSize, 75, 100, 3, 3, "unit" + id, "unit" + id, Utility.Side.WHITE);
+      ++id;
+      this.mHexes[6][6].AddLocation("London", Utility.FigSize, "loc" + id, Utility.Side.WHITE, new MiniProductionSlotList());
+      ++id;
+      this.mHexes[6][6].AddUnit(UnitImage.BaseType.TRACK, UnitImage.TopType.INF, Utility.FigSize, 50, 50, 3, 3, "unit" + id, "unit" + id, Utility.Side.WHITE);
+      ++id;
+      this.mHexes[6][6].AddUnit(UnitImage.BaseType.FOOT, UnitImage.TopType.INF, Utility.FigSize, 100, 100, 1, 1, "unit" + id, "unit" + id, Utility.Side.WHITE);
+      ++id;
+      this.mHexes[6][6].AddUnit(UnitImage.BaseType.WHEEL, UnitImage.TopType.ARTY, Utility.FigSize, 100, 100, 2, 2, "unit" + id, "unit" + id, Utility.Side.WHITE);
+      ++id;
+      this.mHexes[7][6].AddUnit(UnitImage.BaseType.TRACK, UnitImage.TopType.ARTY, Utility.FigSize, 100, 100, 3, 3, "unit" + id, "unit" + id, Utility.Side.WHITE);
+      ++id;
+      this.mHexes[11][1].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.ARTY, Utility.FigSize, 30, 30, 0, 0, "unit" + id, "unit" + id, Utility.Side.BLACK);
+      ++id;
+      this.mHexes[9][5].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.ARTY, Utility.FigSize, 30, 30, 0, 0, "unit" + id, "unit" + id, Utility.Side.BLACK);
+      ++id;
+      this.mHexes[7][11].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.TANK, Utility.FigSize, 30, 30, 2, 2, "unit" + id, "unit" + id, Utility.Side.BLACK);
+      ++id;
+      this.mHexes[9][9].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.ARTY, Utility.FigSize, 30, 30, 0, 0, "unit" + id, "unit" + id, Utility.Side.BLACK);
+      ++id;
+      this.mHexes[10][7].AddUnit(UnitImage.BaseType.FOOT, UnitImage.TopType.INF, Utility.FigSize, 30, 30, 1, 1, "unit" + id, "unit" + id, Utility.Side.BLACK);
+      ++id;
+      this.mHexes[10][7].AddUnit(UnitImage.BaseType.STA, UnitImage.TopType.ARTY, Utility.FigSize, 30, 30, 0, 0, "unit" + id, "unit" + id, Utility.Side.BLACK);
+      ++id;
+      this.mHexes[9][5].AddLocation("Cherbourg", Utility.FigSize, "loc" + id, Utility.Side.BLACK, new MiniProductionSlotList());
+      ++id;
+      this.mHexes[9][9].AddLocation("LeHarve", Utility.FigSize, "loc" + id, Utility.Side.BLACK, new MiniProductionSlotList());
+      ++id;
+      this.mHexes[7][11].AddLocation("Calais", Utility.FigSize, "loc" + id, Utility.Side.BLACK, new MiniProductionSlotList());
+      ++id;
+      this.mHexes[11][1].AddLocation("Brest", Utility.FigSize, "loc" + id, Utility.Side.BLACK, new MiniProductionSlotList());
+      ++id;
+      this.mHexes[11][14].AddLocation("Paris", Utility.FigSize, "loc" + id, Utility.Side.BLACK, new MiniProductionSlotList());
     }
 
     internal List<UnitItem> GetSideUnits(Utility.Side aSide)
     {
       List<UnitItem> sideUnits = new List<UnitItem>();
-      foreach (IEnumerable<GameHex> mHex in this.mHexes)
+      foreach (IEnumerable<GameHex> row in this.mHexes)
       {
-        foreach (GameHex gameHex in mHex)
+        foreach (GameHex gameHex in row)
         {
           foreach (UnitItem unit in gameHex.Units)
           {
@@ -129,10 +125,10 @@ namespace TacticsLib
       int num;
       for (num = 1; num < 1000; ++num)
       {
-        GeneralArg arg = new GeneralArg((object) aType, (object) num, (object) null);
+        GeneralArg arg = new GeneralArg(aType, num, null);
         // The lambda returns true on a name match, which sets Result and stops scanning that row;
         // a string Result marks the candidate as taken.
-        this.ForAllHexes((Func<GameHex, GeneralArg, bool>) ((aHex, aArg) =>
+        this.ForAllHexes((aHex, aArg) =>
         {
           if (!(aArg.Arg1 is string str) || !(aArg.Arg2 is int?))
             return false;
@@ -146,11 +142,11 @@ namespace TacticsLib
             }
           }
           return false;
-        }), arg);
+        }, arg);
         if (!(arg.Result is string))
-          return aType + " " + (object) num;
+          return aType + " " + num;
       }
-      return (string) null;
+      return null;
     }
 
     /// <summary>
@@ -158,33 +154,33 @@ namespace TacticsLib
     /// advanced in row-major order. Hexes that already have an id keep it and do not use up a
     /// number.
     /// </summary>
-    public void SetHexNumbers() => this.ForAllHexes((Func<GameHex, GeneralArg, bool>) ((aHex, aArg) =>
+    public void SetHexNumbers() => this.ForAllHexes((aHex, aArg) =>
     {
       int? nextId = aArg.Arg1 as int?;
       if (!nextId.HasValue)
         return false;
       if (aHex.Id < 1L)
       {
-        aHex.Id = (long) nextId.Value;
-        aArg.Arg1 = (object) (nextId.Value + 1);
+        aHex.Id = nextId.Value;
+        aArg.Arg1 = nextId.Value + 1;
       }
       return false;
-    }), new GeneralArg((object) 1, (object) null));
+    }, new GeneralArg(1, null));
 
     public void SetImages()
     {
-      foreach (IEnumerable<GameHex> mHex in this.mHexes)
+      foreach (IEnumerable<GameHex> row in this.mHexes)
       {
-        foreach (GameHex gameHex in mHex)
+        foreach (GameHex gameHex in row)
           gameHex.SetImages();
       }
     }
 
     public void AddToCanvas(RectCanvas aCanvas, Point aGridCenter)
     {
-      foreach (List<GameHex> mHex in this.mHexes)
+      foreach (List<GameHex> row in this.mHexes)
       {
-        foreach (GameHex gameHex in mHex)
+        foreach (GameHex gameHex in row)
           gameHex.AddToCanvas(aCanvas);
       }
       aCanvas.Logit(LogLevel.Info, "", "Finished Board.AddToCanvas");
@@ -192,18 +188,18 @@ namespace TacticsLib
 
     public void DoProduction(Utility.Side aSide, ProductionSlotList aStores)
     {
-      foreach (List<GameHex> mHex in this.mHexes)
+      foreach (List<GameHex> row in this.mHexes)
       {
-        foreach (GameHex gameHex in mHex)
+        foreach (GameHex gameHex in row)
           gameHex.DoProduction(aSide, aStores);
       }
     }
 
     public void RestoreSideMovePoints(Utility.Side aSide, RectCanvas aCanvas)
     {
-      foreach (List<GameHex> mHex in this.mHexes)
+      foreach (List<GameHex> row in this.mHexes)
       {
-        foreach (GameHex gameHex in mHex)
+        foreach (GameHex gameHex in row)
           gameHex.RestoreSideMovePoints(aSide, aCanvas, true);
       }
     }
@@ -214,9 +210,9 @@ namespace TacticsLib
       double aBackOffsetX,
       double aBackOffsetY)
     {
-      foreach (List<GameHex> mHex in this.mHexes)
+      foreach (List<GameHex> row in this.mHexes)
       {
-        foreach (GameHex gameHex in mHex)
+        foreach (GameHex gameHex in row)
           gameHex.AdjustPositionFromMap(aCanvas, aBackScaleFactor, aBackOffsetX, aBackOffsetY);
       }
     }
@@ -228,9 +224,9 @@ namespace TacticsLib
     public GameHex GetHex(int r, int c)
     {
       if (r < 0 || r >= this.mHexes.Count)
-        return (GameHex) null;
-      List<GameHex> mHex = this.mHexes[r];
-      return c < 0 || c >= mHex.Count ? (GameHex) null : mHex[c];
+        return null;
+      List<GameHex> row = this.mHexes[r];
+      return c < 0 || c >= row.Count ? null : row[c];
     }
 
     /// <summary>
@@ -278,7 +274,7 @@ namespace TacticsLib
     {
       GameHex hexWithUnit = this.GetHexWithUnit(aMovingUnit);
       if (hexWithUnit == null)
-        return (List<GameHex>) null;
+        return null;
       return GetHexesToRange(hexWithUnit.Row, hexWithUnit.Col, 1, true);
     }
 
@@ -304,7 +300,7 @@ namespace TacticsLib
       List<GameHex> hexesInRing = new List<GameHex>();
       foreach (Point hex in ringDist.Hexes)
       {
-        var r = this.GetHex((int) ((double) aRow + hex.Y), (int) ((double) aCol + hex.X));
+        var r = this.GetHex((int) (aRow + hex.Y), (int) (aCol + hex.X));
         if (r != null) hexesInRing.Add(r);
       }
       return hexesInRing;
@@ -317,7 +313,7 @@ namespace TacticsLib
     public GameHex GetHexWithUnit(UnitItem aMovingUnit)
     {
       if (aMovingUnit == null)
-        return (GameHex) null;
+        return null;
       GameHex aHex;
       this.GetUnitByBaseName(aMovingUnit.BaseName, out aHex);
       return aHex;
@@ -329,8 +325,8 @@ namespace TacticsLib
     /// </summary>
     public int GetFactionCount(Utility.Faction aFaction)
     {
-      GeneralArg arg = new GeneralArg((object) aFaction, (object) 0);
-      this.ForAllHexes(new Func<GameHex, GeneralArg, bool>(this.OperCheckFaction), arg);
+      GeneralArg arg = new GeneralArg(aFaction, 0);
+      this.ForAllHexes(this.OperCheckFaction, arg);
       int? count = arg.Result as int?;
       return count ?? -1;
     }
@@ -347,7 +343,7 @@ namespace TacticsLib
         {
           int? count = aObject.Result as int?;
           if (Utility.SideToFaction(unit.Owner) == wantedFaction.Value && count.HasValue)
-            aObject.Result = (object) (count.Value + 1);
+            aObject.Result = count.Value + 1;
         }
       }
       return false;
@@ -360,12 +356,12 @@ namespace TacticsLib
     /// </summary>
     public void ForAllHexes(Func<GameHex, GeneralArg, bool> aHexOperation, GeneralArg arg)
     {
-      for (int index1 = 0; index1 < this.mHexes.Count; ++index1)
+      for (int r = 0; r < this.mHexes.Count; ++r)
       {
-        List<GameHex> mHex = this.mHexes[index1];
-        for (int index2 = 0; index2 < mHex.Count; ++index2)
+        List<GameHex> row = this.mHexes[r];
+        for (int c = 0; c < row.Count; ++c)
         {
-          GameHex aHex = mHex[index2];
+          GameHex aHex = row[c];
           if (aHex != null && aHexOperation(aHex, arg))
             break;
         }
@@ -374,8 +370,8 @@ namespace TacticsLib
 
     public GameHex GetHexByImageRectName(string aSpriteName)
     {
-      GeneralArg arg = new GeneralArg((object) aSpriteName, (object) null);
-      this.ForAllHexes(new Func<GameHex, GeneralArg, bool>(OperImageRectName), arg);
+      GeneralArg arg = new GeneralArg(aSpriteName, null);
+      this.ForAllHexes(OperImageRectName, arg);
       return arg.Result as GameHex;
     }
 
@@ -385,7 +381,7 @@ namespace TacticsLib
         return false;
       if (aHex.ContainsSpriteName(aSpriteName))
       {
-        aObject.Result = (object) aHex;
+        aObject.Result = aHex;
         return true;
       }
       return false;
@@ -396,8 +392,8 @@ namespace TacticsLib
     /// </summary>
     public Location GetLocationByImageRectName(string aSpriteName, out GameHex aHex)
     {
-      GeneralArg arg = new GeneralArg((object) aSpriteName, (object) null);
-      this.ForAllHexes(new Func<GameHex, GeneralArg, bool>(OperLocImageRectName), arg);
+      GeneralArg arg = new GeneralArg(aSpriteName, null);
+      this.ForAllHexes(OperLocImageRectName, arg);
       aHex = arg.Arg3 as GameHex;
       return arg.Result as Location;
     }
@@ -409,8 +405,8 @@ namespace TacticsLib
       Location locationByImageRectName = aHex.GetLocationByImageRectName(aSpriteName);
       if (locationByImageRectName != null)
       {
-        aObject.Arg3 = (object) aHex;
-        aObject.Result = (object) locationByImageRectName;
+        aObject.Arg3 = aHex;
+        aObject.Result = locationByImageRectName;
         return true;
       }
       return false;
@@ -418,8 +414,8 @@ namespace TacticsLib
 
     public UnitItem GetUnitByImageRectName(string aSpriteName, out GameHex aHex)
     {
-      GeneralArg arg = new GeneralArg((object) aSpriteName, (object) null);
-      this.ForAllHexes(new Func<GameHex, GeneralArg, bool>(OperUnitImageRectName), arg);
+      GeneralArg arg = new GeneralArg(aSpriteName, null);
+      this.ForAllHexes(OperUnitImageRectName, arg);
       aHex = arg.Arg3 as GameHex;
       return arg.Result as UnitItem;
     }
@@ -431,8 +427,8 @@ namespace TacticsLib
       UnitItem unitByImageRectName = aHex.GetUnitByImageRectName(aSpriteName);
       if (unitByImageRectName != null)
       {
-        aObject.Arg3 = (object) aHex;
-        aObject.Result = (object) unitByImageRectName;
+        aObject.Arg3 = aHex;
+        aObject.Result = unitByImageRectName;
         return true;
       }
       return false;
@@ -449,24 +445,22 @@ namespace TacticsLib
       Utility.Faction aOurFaction,
       out string errmsg)
     {
-      DateTime now = DateTime.Now;
       List<GameHex> gameHexList = AStar.DeterminePath(Utility.Work.Board, fromHex.Row, fromHex.Col, toHex.Row, toHex.Col, aOurFaction);
       if (gameHexList.Count < 2)
       {
-        errmsg = "GetHexPath: Can't find path from " + (object) fromHex.Row + "," + (object) fromHex.Col + " to " + (object) toHex.Row + "," + (object) toHex.Col;
-        return (List<GameHex>) null;
+        errmsg = "GetHexPath: Can't find path from " + fromHex.Row + "," + fromHex.Col + " to " + toHex.Row + "," + toHex.Col;
+        return null;
       }
       // Index 0 is the start hex; dropping it leaves only the steps to take, ending at toHex.
       gameHexList.RemoveAt(0);
-      int totalMilliseconds = (int) (DateTime.Now - now).TotalMilliseconds;
-      errmsg = (string) null;
+      errmsg = null;
       return gameHexList;
     }
 
     public UnitItem GetUnitByBaseName(string aBaseName, out GameHex aHex)
     {
-      GeneralArg arg = new GeneralArg((object) aBaseName, (object) null);
-      this.ForAllHexes(new Func<GameHex, GeneralArg, bool>(OperUnitBaseName), arg);
+      GeneralArg arg = new GeneralArg(aBaseName, null);
+      this.ForAllHexes(OperUnitBaseName, arg);
       aHex = arg.Arg3 as GameHex;
       return arg.Result as UnitItem;
     }
@@ -478,8 +472,8 @@ namespace TacticsLib
       UnitItem unitByBaseName = aHex.GetUnitByBaseName(aBaseName);
       if (unitByBaseName != null)
       {
-        aObject.Arg3 = (object) aHex;
-        aObject.Result = (object) unitByBaseName;
+        aObject.Arg3 = aHex;
+        aObject.Result = unitByBaseName;
         return true;
       }
       return false;
@@ -490,12 +484,12 @@ namespace TacticsLib
     /// </summary>
     public Location GetLocation(string aName, out GameHex aHex)
     {
-      for (int index1 = 0; index1 < this.mHexes.Count; ++index1)
+      for (int r = 0; r < this.mHexes.Count; ++r)
       {
-        List<GameHex> mHex = this.mHexes[index1];
-        for (int index2 = 0; index2 < mHex.Count; ++index2)
+        List<GameHex> row = this.mHexes[r];
+        for (int c = 0; c < row.Count; ++c)
         {
-          GameHex gameHex = mHex[index2];
+          GameHex gameHex = row[c];
           Location location = gameHex.GetLocation(aName);
           if (location != null)
           {
@@ -504,8 +498,8 @@ namespace TacticsLib
           }
         }
       }
-      aHex = (GameHex) null;
-      return (Location) null;
+      aHex = null;
+      return null;
     }
 
     /// <summary>
@@ -518,10 +512,10 @@ namespace TacticsLib
     {
       double aLeft;
       double aTop;
-      RectCanvas.GetPosition((UIElement) aRect, out aLeft, out aTop);
-      double num1 = adjMouse.X - aLeft;
-      double num2 = adjMouse.Y - aTop;
-      if (num1 <= num2 * 0.75 + aRect.Width * 0.6)
+      RectCanvas.GetPosition(aRect, out aLeft, out aTop);
+      double offsetX = adjMouse.X - aLeft;
+      double offsetY = adjMouse.Y - aTop;
+      if (offsetX <= offsetY * 0.75 + aRect.Width * 0.6)
         return hex;
       GameHex gameHex = this.GetHex(hex.Row, hex.Col + 1);
       return gameHex ?? hex;
@@ -529,11 +523,11 @@ namespace TacticsLib
 
     public void ClearMovePaths()
     {
-      for (int index1 = 0; index1 < this.mHexes.Count; ++index1)
+      for (int r = 0; r < this.mHexes.Count; ++r)
       {
-        List<GameHex> mHex = this.mHexes[index1];
-        for (int index2 = 0; index2 < mHex.Count; ++index2)
-          mHex[index2].ClearMovePath();
+        List<GameHex> row = this.mHexes[r];
+        for (int c = 0; c < row.Count; ++c)
+          row[c].ClearMovePath();
       }
     }
 
@@ -555,24 +549,24 @@ namespace TacticsLib
     public void SetMovePaths(Point aStart, Utility.Faction aFaction, int aDist)
     {
       this.ClearMovePaths();
-      GameHex hex1 = this.GetHex(aStart);
-      if (hex1 == null)
+      GameHex startHex = this.GetHex(aStart);
+      if (startHex == null)
         return;
       // Ring 0, the start hex, is not visited, so it keeps the cleared path.
-      for (int index1 = aDist; index1 >= 1; --index1)
+      for (int dist = aDist; dist >= 1; --dist)
       {
-        foreach (Point point in Utility.mRings[index1].Hexes)
+        foreach (Point point in Utility.mRings[dist].Hexes)
         {
           Point aPt = new Point(aStart.X + point.X, aStart.Y + point.Y);
-          GameHex hex2 = this.GetHex(aPt);
-          if (hex2 != null)
+          GameHex destHex = this.GetHex(aPt);
+          if (destHex != null)
           {
             string aErrorMsg;
-            List<GameHex> hexPath = this.GetHexPath(hex1, hex2, aFaction, out aErrorMsg);
+            List<GameHex> hexPath = this.GetHexPath(startHex, destHex, aFaction, out aErrorMsg);
             if (hexPath == null)
-              hex2.MovePath = (MovePathInfo) null;
+              destHex.MovePath = null;
             else
-              hex2.MovePath = MovePathInfo.FromHexes(hexPath);
+              destHex.MovePath = MovePathInfo.FromHexes(hexPath);
           }
         }
       }
@@ -580,11 +574,11 @@ namespace TacticsLib
 
     public void SetHighlights(RectCanvas aCanvas, bool aClearOnly, int aMovePoints)
     {
-      for (int index1 = 0; index1 < this.mHexes.Count; ++index1)
+      for (int r = 0; r < this.mHexes.Count; ++r)
       {
-        List<GameHex> mHex = this.mHexes[index1];
-        for (int index2 = 0; index2 < mHex.Count; ++index2)
-          mHex[index2].SetHighlight(aCanvas, aClearOnly, aMovePoints);
+        List<GameHex> row = this.mHexes[r];
+        for (int c = 0; c < row.Count; ++c)
+          row[c].SetHighlight(aCanvas, aClearOnly, aMovePoints);
       }
     }
 
@@ -593,16 +587,16 @@ namespace TacticsLib
     /// </summary>
     public UnitItem GetUnitByType(Utility.Side aSide, UnitImage.TopType aTt, UnitImage.BaseType aBt)
     {
-      foreach (IEnumerable<GameHex> mHex in this.mHexes)
+      foreach (IEnumerable<GameHex> row in this.mHexes)
       {
-        foreach (GameHex aHex in mHex)
+        foreach (GameHex aHex in row)
         {
           UnitItem unitByType = aHex.GetUnitByType(aSide, aTt, aBt);
           if (unitByType != null)
             return unitByType;
         }
       }
-      return (UnitItem) null;
+      return null;
     }
 
     private static Logger logger = LogManager.GetCurrentClassLogger();
