@@ -94,9 +94,9 @@ namespace TacticsLib
             // built for a log line that would be dropped.
             if (!IdLibrary.WithinLoggerLevel(logger, aLevel)) { return ""; }
             StringBuilder lRetVal = new StringBuilder();
-            // ERSE gives one line with no trailing newline. The other depths give several lines,
+            // TERSE gives one line with no trailing newline. The other depths give several lines,
             // each ending in a newline.
-            if (aDepth == LogDocDepth.ERSE)
+            if (aDepth == LogDocDepth.TERSE)
             {
                 lRetVal.Append(aIndent + aHeader + " " + ToString());
             }

@@ -144,9 +144,9 @@ namespace TacticsLib
         /// </summary>
         public int FindSide(Utility.Side aValue)
         {
-            for (int lndex = 0; lndex < mTheList.Count; lndex++)
+            for (int index = 0; index < mTheList.Count; index++)
             {
-                if (mTheList[lndex].SideValue == aValue) { return lndex; }
+                if (mTheList[index].SideValue == aValue) { return index; }
             }
             return -1;
         }
@@ -193,35 +193,35 @@ namespace TacticsLib
         }
         /// <summary>
         /// Items are described one depth below the list: HIGH stays HIGH, MEDIUM becomes LOW and
-        /// LOW becomes ERSE. Any other depth prints "unknown" for each item.
+        /// LOW becomes TERSE. Any other depth prints "unknown" for each item.
         /// </summary>
         public string LogitDetailToString(LogLevel aLevel, String aIndent, String aHeader, LogDocDepth aDepth)
         {
-            int lndex;
+            int index;
             string lLogit;
             if (!IdLibrary.WithinLoggerLevel(logger, aLevel)) { return ""; }
             StringBuilder lRetVal = new StringBuilder();
-            if (aDepth == LogDocDepth.ERSE)
+            if (aDepth == LogDocDepth.TERSE)
             {
-                // At ERSE depth only the summary line is written, without the individual players.
+                // At TERSE depth only the summary line is written, without the individual players.
                 lRetVal.Append(aIndent + aHeader + " PlayerList. CurIdx=" + mCurIdx + ", item count=" + mTheList.Count + ":");
             }
             else
             {
                 lRetVal.AppendLine();
                 lRetVal.AppendLine(aIndent + aHeader + " PlayerList. CurIdx=" + mCurIdx + ", item count=" + mTheList.Count + " (" + aDepth + "):");
-                for (lndex = 0; lndex < mTheList.Count; lndex++)
+                for (index = 0; index < mTheList.Count; index++)
                 {
                     switch (aDepth)
                     {
                         case LogDocDepth.HIGH:
-                            lLogit = mTheList[lndex].LogitDetailToString(aLevel, aIndent + "    ", "[" + lndex + "]:", aDepth);
+                            lLogit = mTheList[index].LogitDetailToString(aLevel, aIndent + "    ", "[" + index + "]:", aDepth);
                             break;
                         case LogDocDepth.MEDIUM:
-                            lLogit = mTheList[lndex].LogitDetailToString(aLevel, aIndent + "    ", "[" + lndex + "]:", LogDocDepth.LOW);
+                            lLogit = mTheList[index].LogitDetailToString(aLevel, aIndent + "    ", "[" + index + "]:", LogDocDepth.LOW);
                             break;
                         case LogDocDepth.LOW:
-                            lLogit = mTheList[lndex].LogitDetailToString(aLevel, aIndent + "    ", "[" + lndex + "]:", LogDocDepth.ERSE);
+                            lLogit = mTheList[index].LogitDetailToString(aLevel, aIndent + "    ", "[" + index + "]:", LogDocDepth.TERSE);
                             break;
                         default:
                             lLogit = "unknown";

@@ -82,7 +82,7 @@ namespace WpfGameLib
         /// </summary>
         public enum LogDocDepth
         {
-            SINGLE_LINE, ONELINE, BASIC, COMPACT, Compact, Simple, SHORT, SUMMARY, ERSE, LOW, MEDIUM, NORMAL, Normal,
+            SINGLE_LINE, ONELINE, BASIC, COMPACT, Compact, Simple, SHORT, SUMMARY, TERSE, LOW, MEDIUM, NORMAL, Normal,
             GENERIC, LIST, LONG, HIGH, Full, JSON
         }
 
