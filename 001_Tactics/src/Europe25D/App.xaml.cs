@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace Europe25d
+namespace Europe25D
 {
     public partial class App : Application
     {
