@@ -187,22 +187,22 @@ namespace TacticsLib
         /// </summary>
         private void SetOutlineImage(UnitImage.FigureSize aSize)
         {
-            string pgk = "hexSm";
+            string figureName = "hexSm";
             if (aSize == UnitImage.FigureSize.MEDIUM)
-                pgk = "hexMed";
+                figureName = "hexMed";
             else if (aSize == UnitImage.FigureSize.LARGE)
-                pgk = "hexLrg";
+                figureName = "hexLrg";
 
             // Impassible terrain overrides the normal outline with its own image.
             if (Terrain == TerrainType.IMPASSIBLE)
             {
-                pgk = "hexSmImpass";
+                figureName = "hexSmImpass";
                 if (aSize == UnitImage.FigureSize.MEDIUM)
-                    pgk = "hexMedImpass";
+                    figureName = "hexMedImpass";
                 else if (aSize == UnitImage.FigureSize.LARGE)
-                    pgk = "hexLrgImpass";
+                    figureName = "hexLrgImpass";
             }
-            BitmapImage bimg = GetOutlineImage(pgk, "Fields");
+            BitmapImage bimg = GetOutlineImage(figureName, "Fields");
             Rectangle r = RectCanvas.CreateImageRectangle(bimg, "outline" + aSize + Id, "outline" + aSize);
             r.RenderTransform = WglUtility.CreateRenderTransform(r, Utility.Work.Offset.BackScaleFactor, Utility.Work.Offset.BackOffsetX, Utility.Work.Offset.BackOffsetY, true);
             HexOutline = new SpriteAnimatedSequenceImage(r);
@@ -214,10 +214,10 @@ namespace TacticsLib
         /// </summary>
         private void SetOutline2Image(Utility.Side aSide, UnitImage.FigureSize aSize, int aMovePoints)
         {
-            string pgk = GetOutline2String(aSide, aSize, aMovePoints);
-            if (pgk != null)
+            string figureName = GetOutline2String(aSide, aSize, aMovePoints);
+            if (figureName != null)
             {
-                BitmapImage bimg = GetOutlineImage(pgk, "Fields");
+                BitmapImage bimg = GetOutlineImage(figureName, "Fields");
                 Rectangle r = RectCanvas.CreateImageRectangle(bimg, "outline2" + aSize + Id, "outline2" + aSize);
                 r.RenderTransform = WglUtility.CreateRenderTransform(r, Utility.Work.Offset.BackScaleFactor, Utility.Work.Offset.BackOffsetX, Utility.Work.Offset.BackOffsetY, true);
                 HexOutline2 = new SpriteAnimatedSequenceImage(r);
@@ -235,19 +235,19 @@ namespace TacticsLib
         private string GetOutline2String(Utility.Side aSide, UnitImage.FigureSize aSize, int aMovePoints)
         {
             Utility.Faction aFaction = Utility.SideToFaction(aSide);
-            string pgk;
+            string figureName;
 
             // if hex not for move, and enemy units, show red
             if (MovePath == null || MovePath.MoveCost < 1)
             {
                 if (aFaction != OwnFaction())
                 {
-                    pgk = "hexSmEnemy";
+                    figureName = "hexSmEnemy";
                     if (aSize == UnitImage.FigureSize.MEDIUM)
-                        pgk = "hexMedEnemy";
+                        figureName = "hexMedEnemy";
                     else if (aSize == UnitImage.FigureSize.LARGE)
-                        pgk = "hexLrgEnemy";
-                    return pgk;
+                        figureName = "hexLrgEnemy";
+                    return figureName;
                 }
                 return null;
             }
@@ -255,34 +255,34 @@ namespace TacticsLib
             // if done moving unit here, show in green
             if (MovePath.MoveCost <= aMovePoints - 1)
             {
-                pgk = "hexSmFull";
+                figureName = "hexSmFull";
                 if (aSize == UnitImage.FigureSize.MEDIUM)
-                    pgk = "hexMedFull";
+                    figureName = "hexMedFull";
                 else if (aSize == UnitImage.FigureSize.LARGE)
-                    pgk = "hexLrgFull";
-                return pgk;
+                    figureName = "hexLrgFull";
+                return figureName;
             }
 
             // if could still move from here, show in yellow
             if (MovePath.MoveCost <= aMovePoints)
             {
-                pgk = "hexSmMove";
+                figureName = "hexSmMove";
                 if (aSize == UnitImage.FigureSize.MEDIUM)
-                    pgk = "hexMedMove";
+                    figureName = "hexMedMove";
                 else if (aSize == UnitImage.FigureSize.LARGE)
-                    pgk = "hexLrgMove";
-                return pgk;
+                    figureName = "hexLrgMove";
+                return figureName;
             }
 
             // if could still move from here, and enemy units, show red
             if (aFaction != OwnFaction())
                 {
-                pgk = "hexSmEnemy";
+                figureName = "hexSmEnemy";
                 if (aSize == UnitImage.FigureSize.MEDIUM)
-                    pgk = "hexMedEnemy";
+                    figureName = "hexMedEnemy";
                 else if (aSize == UnitImage.FigureSize.LARGE)
-                    pgk = "hexLrgEnemy";
-                return pgk;
+                    figureName = "hexLrgEnemy";
+                return figureName;
             }
 
             return null;
@@ -365,7 +365,7 @@ namespace TacticsLib
             y = y + (adjY) - height/2;
             string errmsg;
             if (mEnhancementImage2 != null)
-                mEnhancementImage2.AddAnimationToCanvas(aCanvas, "airburst", x, y, 4, out errmsg);
+                mEnhancementImage2.AddAnimationToCanvas(aCanvas, "airburst", x, y, Utility.ExplodeZLevel, out errmsg);
         }
 
         public static void AdjustToCenter(out int adjX, out int adjY)
@@ -399,9 +399,9 @@ namespace TacticsLib
 
             string errmsg;
             if (HexOutline != null)
-                HexOutline.AddAnimationToCanvas(aCanvas, HexOutline.Name, x, y, 1, out errmsg);
+                HexOutline.AddAnimationToCanvas(aCanvas, HexOutline.Name, x, y, Utility.OutlineZLevel, out errmsg);
             if (HexOutline2 != null)
-                HexOutline2.AddAnimationToCanvas(aCanvas, HexOutline2.Name, x, y, 2, out errmsg);
+                HexOutline2.AddAnimationToCanvas(aCanvas, HexOutline2.Name, x, y, Utility.Outline2ZLevel, out errmsg);
 
             if (Units.Count > 0)
             {
@@ -411,7 +411,7 @@ namespace TacticsLib
                     int yadj = GetYAdj(i, Utility.FigSize);
                     // Small figures are drawn stacked, except for the first one in the cell.
                     bool isStacked = (Utility.FigSize == UnitImage.FigureSize.SMALL) && (i != 0);
-                    Units[i].AddToCanvas(aCanvas, new Point((int)(x + xadj), (int)(y + yadj)), isStacked);
+                    Units[i].AddToCanvas(aCanvas, new Point(x + xadj, y + yadj), isStacked);
                 }
             }
 
@@ -423,11 +423,11 @@ namespace TacticsLib
                 int xadj = GetXAdj(i, Utility.FigSize);
                 int yadj = GetYAdj(i, Utility.FigSize);
                 bool isStacked = (Utility.FigSize == UnitImage.FigureSize.SMALL) && (i != 0);
-                Loc.AddToCanvas(aCanvas, new Point((int)(x + xadj), (int)(y + yadj)), isStacked);
+                Loc.AddToCanvas(aCanvas, new Point(x + xadj, y + yadj), isStacked);
             }
 
             if (mEnhancementImage2 != null)
-                mEnhancementImage2.AddAnimationToCanvas(aCanvas, "header", x, y, 4, out errmsg);
+                mEnhancementImage2.AddAnimationToCanvas(aCanvas, "header", x, y, Utility.ExplodeZLevel, out errmsg);
         }
 
         /// <summary>
@@ -460,8 +460,8 @@ namespace TacticsLib
             int hexHeight = GetHexHeight(Utility.FigSize);
             // Grid position is a plain column and row product. Example: at medium size, Col 2 and
             // Row 3 give base + (270, 318).
-            startX = (int)(baseX + (Col * hexWidth));
-            startY = (int)(baseY + (Row * hexHeight));
+            startX = baseX + (Col * hexWidth);
+            startY = baseY + (Row * hexHeight);
         }
 
         public void SetToOurSide(Utility.Side aOwner)
@@ -680,7 +680,7 @@ namespace TacticsLib
                 string errmsg;
                 int x, y;
                 GetStartXy(out x, out y);
-               HexOutline2.AddAnimationToCanvas(aCanvas, HexOutline2.Name, x, y, 2, out errmsg);
+               HexOutline2.AddAnimationToCanvas(aCanvas, HexOutline2.Name, x, y, Utility.Outline2ZLevel, out errmsg);
             }
         }
 
@@ -787,24 +787,24 @@ namespace TacticsLib
 
         public string GetHelpInfo()
         {
-            string str1 = Loc != null ? Loc.Name : "";
-            string str2 = "";
+            string locText = Loc != null ? Loc.Name : "";
+            string unitText = "";
             if (Units.Count > 1)
-                str2 = Units.Count + " units";
+                unitText = Units.Count + " units";
             else if (Units.Count == 1)
-                str2 = Units[0].GetHelpInfo();
+                unitText = Units[0].GetHelpInfo();
 
             StringBuilder sb = new StringBuilder("Hex R" + Row + ",C" + Col + " " + Terrain + " (" + OwnSide.ToString() + ")");
-            if (str1.Length > 0 || str2.Length > 0)
+            if (locText.Length > 0 || unitText.Length > 0)
                 sb.Append(":");
-            if (str1.Length > 0)
+            if (locText.Length > 0)
             {
-                sb.Append(" " + str1);
-                if (str2.Length > 0)
-                    sb.Append(", "+str2);
+                sb.Append(" " + locText);
+                if (unitText.Length > 0)
+                    sb.Append(", "+unitText);
             }
-            else if (str2.Length > 0)
-                sb.Append(" " + str2);
+            else if (unitText.Length > 0)
+                sb.Append(" " + unitText);
             return (sb.ToString());
         }
 

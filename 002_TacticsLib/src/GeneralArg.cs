@@ -42,11 +42,11 @@ namespace TacticsLib
         /// </summary>
         public override string ToString()
         {
-            string str1 = Arg1 != null ? "set" : "null";
-            string str2 = Arg2 != null ? "set" : "null";
-            string str3 = Arg3 != null ? "set" : "null";
-            string str4 = Result != null ? "set" : "null";
-            return ("Arg1=" + str1 + ", Arg2=" + str2 + ", Arg3=" + str3 + ", Result=" + str4);
+            string arg1Text = Arg1 != null ? "set" : "null";
+            string arg2Text = Arg2 != null ? "set" : "null";
+            string arg3Text = Arg3 != null ? "set" : "null";
+            string resultText = Result != null ? "set" : "null";
+            return ("Arg1=" + arg1Text + ", Arg2=" + arg2Text + ", Arg3=" + arg3Text + ", Result=" + resultText);
         }
     }
 }

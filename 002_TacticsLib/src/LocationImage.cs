@@ -35,9 +35,9 @@ namespace TacticsLib {
     public static Grid CreateStatGrid(UnitImage.FigureSize aSize, string aName, Utility.Side aOwner) {
       // The grid height comes from the stat height and its width from the stat width: 50x30 for
       // small and medium, 85x60 otherwise.
-      int Rowht = (int)aSize == (int)UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedStatHeight : LrgStatHeight;
-      int stHt = (int)aSize == (int)UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedStatWidth : LrgStatWidth;
-      Grid gr = new Grid() { Height = Rowht, Width = stHt };
+      int gridHeight = aSize == UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedStatHeight : LrgStatHeight;
+      int gridWidth = aSize == UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedStatWidth : LrgStatWidth;
+      Grid gr = new Grid() { Height = gridHeight, Width = gridWidth };
       // Rows and columns must exist before the children are placed, or SetRow and SetColumn would
       // have no cells to refer to.
       CreateStatRowsColumns(gr, aSize);
@@ -49,7 +49,7 @@ namespace TacticsLib {
       Grid.SetRow(rg, 0); Grid.SetColumn(rg, 1);
       // The label goes in row 1 and spans all three columns, so it is centred under the image
       // whatever the side column widths are.
-      AddHpText(gr, (int)aSize == (int)UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedFontSize : LrgFontSize, aName,  1, 0, 3);
+      AddHpText(gr, aSize == UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedFontSize : LrgFontSize, aName,  1, 0, 3);
       return gr;
     }
 
@@ -78,20 +78,20 @@ namespace TacticsLib {
     /// </summary>
     public static string GetIdentBaseT(UnitImage.FigureSize aSize, string aName) {
       switch (aName) {
-        case "London" : return (int)aSize == (int)UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? "londonSm" : "londonMed";
-        case "Paris"  : return (int)aSize == (int)UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? "parisSm" : "parisMed";
-        default       : return (int)aSize == (int)UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? "citySm" : "cityMed";
+        case "London" : return aSize == UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? "londonSm" : "londonMed";
+        case "Paris"  : return aSize == UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? "parisSm" : "parisMed";
+        default       : return aSize == UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? "citySm" : "cityMed";
       }
     }
     private static void CreateStatRowsColumns(Grid gr, UnitImage.FigureSize aSize) {
-      int imWidth = (int)aSize == (int)UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedImageWidth : LrgImageWidth;
-      int Width = (int)aSize == (int)UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedStatWidth : LrgStatWidth;
-      RowDefinition r1 = new RowDefinition(); r1.Height = new GridLength((int)aSize == (int)UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedRow1Height : LrgRow1Height);
-      RowDefinition r2 = new RowDefinition(); r2.Height = new GridLength((int)aSize == (int)UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedRow2Height : LrgRow2Height);
+      int imWidth = aSize == UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedImageWidth : LrgImageWidth;
+      int statWidth = aSize == UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedStatWidth : LrgStatWidth;
+      RowDefinition r1 = new RowDefinition(); r1.Height = new GridLength(aSize == UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedRow1Height : LrgRow1Height);
+      RowDefinition r2 = new RowDefinition(); r2.Height = new GridLength(aSize == UnitImage.FigureSize.MEDIUM || aSize == UnitImage.FigureSize.SMALL ? SmlMedRow2Height : LrgRow2Height);
       // The side columns split the leftover width with integer division. For small: (30 - 25) / 2
       // = 2, so the columns total 29 of the grid's 30. For large: (60 - 50) / 2 = 5, which fills
       // 60 exactly.
-      ColumnDefinition c1 = new ColumnDefinition(); int cSide = (Width - imWidth) / 2; c1.Width = new GridLength(cSide);
+      ColumnDefinition c1 = new ColumnDefinition(); int cSide = (statWidth - imWidth) / 2; c1.Width = new GridLength(cSide);
       ColumnDefinition c2 = new ColumnDefinition(); c2.Width = new GridLength(imWidth);
       ColumnDefinition c3 = new ColumnDefinition(); c3.Width = new GridLength(cSide);
       gr.RowDefinitions.Add(r1); gr.RowDefinitions.Add(r2);

@@ -150,7 +150,7 @@ namespace TacticsLib
 		public void SetImageRect()
 		{
 			Rectangle sr = RectCanvas.CreateImageRectangle(UnitImage.GetImage("reddot", "Fields"), "reddot", "reddot");
-			sr.RenderTransform = (Transform)WglUtility.CreateRenderTransform(sr, Utility.Work.Offset.BackScaleFactor,
+			sr.RenderTransform = WglUtility.CreateRenderTransform(sr, Utility.Work.Offset.BackScaleFactor,
 				Utility.Work.Offset.BackOffsetX, Utility.Work.Offset.BackOffsetY, true);
 			ImageRect = new SpriteAnimatedSequenceImage(sr);
 		}
@@ -168,7 +168,7 @@ namespace TacticsLib
 		{
 			this.AbsoluteLocation = new Point(aPt.X, aPt.Y);
 			string taggedName;
-			this.ImageRect.AddAnimationToCanvas(aCanvas, ImageRect.Name, aPt.X, aPt.Y, 3, out taggedName);
+			this.ImageRect.AddAnimationToCanvas(aCanvas, ImageRect.Name, aPt.X, aPt.Y, Utility.UnitZLevel, out taggedName);
 			// Returns true when placement gave back no tagged name.
 			return taggedName == null;
 		}

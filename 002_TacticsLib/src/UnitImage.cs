@@ -53,7 +53,7 @@ namespace TacticsLib
 		{
 			Rectangle r = RectCanvas.CreateImageRectangle(
 				UnitImage.CreateUnitStatGrid(aTop, aBase, aSize, aName, aStrength, aOwner, aDrawDark), aBaseName, aBaseName);
-			r.RenderTransform = (Transform)WpfGameLib.WglUtility.CreateRenderTransform(r, Utility.Work.Offset.BackScaleFactor,
+			r.RenderTransform = WpfGameLib.WglUtility.CreateRenderTransform(r, Utility.Work.Offset.BackScaleFactor,
 				Utility.Work.Offset.BackOffsetX, Utility.Work.Offset.BackOffsetY, true);
 			return new SpriteAnimatedSequenceImage(r);
 		}

@@ -142,8 +142,8 @@ namespace TacticsLib
             // Falls back to the enum name of the side when no player is registered for it.
             PlayerItem pi = Utility.Work.Players.GetSide(Owner);
             string owner = (pi != null)? pi.NameValue : Owner.ToString();
-            string attitude = GetEnglishType(Btype, Ttype);
-            return owner + "  Str " + Strength + " Move " + MovePoints + " " + attitude + " \"" + Name + "\"";
+            string englishType = GetEnglishType(Btype, Ttype);
+            return owner + "  Str " + Strength + " Move " + MovePoints + " " + englishType + " \"" + Name + "\"";
         }
         /// <summary>
         /// A static method, so names can be built for types that have no unit.
@@ -205,8 +205,6 @@ namespace TacticsLib
         }
         public void GetSupplyPer(out int supplyAmt, out int supplyPerSp)
         {
-            // side is read but not used further here.
-            Utility.Side side = Utility.Work.Players.GetCurrentSide();
             // Reads the supplies slot of the current player, not of this unit's owner.
             ProductionSlotItem psi = Utility.Work.Players.GetCurrentItem().SlotsValue.GetType(UnitImage.OtherTypeToString(UnitImage.OtherType.SUPPLIES));
             // A missing supplies slot counts as 0 available.

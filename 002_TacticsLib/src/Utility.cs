@@ -144,10 +144,10 @@ namespace TacticsLib
         {
             // Twice the signed area of the triangle; it is zero for a degenerate triangle, and the
             // divisions below then give infinity or NaN, which fail the range checks.
-            var canvasWidtharea = (aTriY2 - aTriY3) * (aTriX1 - aTriX3) + (aTriX3 - aTriX2) * (aTriY1 - aTriY3);
+            var twiceArea = (aTriY2 - aTriY3) * (aTriX1 - aTriX3) + (aTriX3 - aTriX2) * (aTriY1 - aTriY3);
 
-            var wPoint = ((aTriY2 - aTriY3) * (aPtX - aTriX3) + (aTriX3 - aTriX2) * (aPtY - aTriY3)) / canvasWidtharea;
-            var wPoint2 = ((aTriY3 - aTriY1) * (aPtX - aTriX3) + (aTriX1 - aTriX3) * (aPtY - aTriY3)) / canvasWidtharea;
+            var wPoint = ((aTriY2 - aTriY3) * (aPtX - aTriX3) + (aTriX3 - aTriX2) * (aPtY - aTriY3)) / twiceArea;
+            var wPoint2 = ((aTriY3 - aTriY1) * (aPtX - aTriX3) + (aTriX1 - aTriX3) * (aPtY - aTriY3)) / twiceArea;
             // The three barycentric weights add to 1; the point is inside or on an edge only when
             // each is between 0 and 1.
             var wPoint3 = 1 - wPoint - wPoint2;
@@ -177,7 +177,7 @@ namespace TacticsLib
             try
             {
                 double imgX, imgY;
-                List<System.Windows.Rect> names = new List<System.Windows.Rect>();
+                List<System.Windows.Rect> rects = new List<System.Windows.Rect>();
                 List<Rectangle> objects = new List<Rectangle>();
                 foreach (var ci in aCanvas.Children)
                 {
@@ -190,7 +190,7 @@ namespace TacticsLib
                         System.Windows.Rect r = new System.Windows.Rect(imgX, imgY, img.Width, img.Height);
                         if (r.Contains(aPt))
                         {
-                            names.Add(r);
+                            rects.Add(r);
                             objects.Add(img);
                         }
                     }
@@ -200,9 +200,9 @@ namespace TacticsLib
                 // so a small unit on top of a larger field is chosen.
                 int smallest = 10000000;
                 Rectangle smallestObject = null;
-                for (int i=0;i<names.Count;i++)
+                for (int i=0;i<rects.Count;i++)
                 {
-                    var r2 = names[i];
+                    var r2 = rects[i];
 
                     if (r2.Width * r2.Height < smallest)
                     {
