@@ -90,7 +90,7 @@ namespace Tactics
             int clientwidth = (int)aGrid.Width; 
             int clientheight = (int)aGrid.RowDefinitions[0].Height.Value;
             string err;
-            RectCanvas gc = new RectCanvas() { Name = "gc", Width = clientwidth, Height = (double)clientheight };
+            RectCanvas gc = new RectCanvas() { Name = "gc", Width = clientwidth, Height = clientheight };
             aGrid.Children.Add(gc);
             Grid.SetRow(gc, 0); Grid.SetColumn(gc, 0);
             int trow = 30;
@@ -105,7 +105,7 @@ namespace Tactics
                 if (burstdot != null)
                 {
                     // The burst is offset 5 px up and left of its dot.
-                    if (!burstdot.AddAnimationToCanvas(gc, aGrid.Name + burstdot.Name, (double)(trow*ii - 5), (double)pass-5, 4, out err))
+                    if (!burstdot.AddAnimationToCanvas(gc, aGrid.Name + burstdot.Name, trow*ii - 5, pass - 5, 4, out err))
                     {
                         ResultBox.ShowError("AddSquads burst Err: " + err, null, ResultBox.CenterState.Parent);
                         return;
@@ -118,7 +118,7 @@ namespace Tactics
                     aFirstBurst = false;
                 }
 
-                if (!sasi.AddAnimationToCanvas(gc, aGrid.Name + sasi.Name, (double)(trow * ii), (double)pass, 2, out err))
+                if (!sasi.AddAnimationToCanvas(gc, aGrid.Name + sasi.Name, trow * ii, pass, 2, out err))
                 {
                     ResultBox.ShowError("AddSquads Err: " + err, null, ResultBox.CenterState.Parent);
                     return;
@@ -199,7 +199,7 @@ namespace Tactics
             int clientwidth = (int)aGrid.Width;
             int clientheight = (int)aGrid.RowDefinitions[1].Height.Value;
             string err;
-            RectCanvas gc2 = new RectCanvas() { Width = (double)clientwidth, Height = (double)clientheight };
+            RectCanvas gc2 = new RectCanvas() { Width = clientwidth, Height = clientheight };
 
             SpriteAnimatedSequenceImage bsi = UnitImage.CreateImageRectNoTransform(aUnit.Ttype, aUnit.Btype, UnitImage.FigureSize.MEDIUM, aUnit.Name, aUnit.BaseName, aUnit.Strength, aUnit.Owner, false);
 
@@ -219,7 +219,7 @@ namespace Tactics
         {
             // Hiding the button leaves the burst callback as the only way later rounds start.
             goBtn.Visibility = Visibility.Hidden ;
-            Utility.SoundManager.StartSound("expl");
+            Utility.SoundManager.StartSound(Utility.SOUND_EXPL);
             SetRoundLabel();
             SetAtkDefLabels();
             BattleRound(mRound);

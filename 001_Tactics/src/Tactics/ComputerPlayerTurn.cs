@@ -25,9 +25,8 @@ namespace Tactics
 
         public void DoRound(Side aSide)
         {
-            object o = new object();
             // OperMoveAttackAdjacent needs the side, canvas and board in Arg1 to Arg3.
-            GeneralArg ga = new GeneralArg(aSide, mComBoardUc.gc, mComBoardUc, o);
+            GeneralArg ga = new GeneralArg(aSide, mComBoardUc.gc, mComBoardUc, new object());
             Utility.Work.Board.ForAllHexes(OperMoveAttackAdjacent, ga);
         }
         private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
@@ -38,13 +37,13 @@ namespace Tactics
         /// </summary>
         public bool OperMoveAttackAdjacent(GameHex aHex, GeneralArg aObject)
         {
-            Side? side = (aObject != null ? aObject.Arg1 : (object)null) as Side?;
+            Side? side = aObject?.Arg1 as Side?;
             if (!side.HasValue)
                 return true;
             Side curSide = side.Value;
-            if (!((aObject != null ? aObject.Arg2 : (object)null) is RectCanvas))
+            if (!(aObject?.Arg2 is RectCanvas))
                 return true;
-            if (!((aObject != null ? aObject.Arg3 : (object)null) is BoardUc))
+            if (!(aObject?.Arg3 is BoardUc))
                 return true;
             if (aHex.Units.Count < 1)
                 return false;
@@ -53,11 +52,11 @@ namespace Tactics
                 return false;
             foreach(var curUnit in curUnits)
             {
-                var aaHexs = Utility.Work.Board.GetAdjacentHexesToUnit(curUnit);
+                var adjacentHexes = Utility.Work.Board.GetAdjacentHexesToUnit(curUnit);
                 // first move 
                 if (aHex.Loc == null || curUnits.Count > 1)
                 {
-                    foreach (var ah in aaHexs)
+                    foreach (var ah in adjacentHexes)
                     {
                         if (ah.Loc == null) continue;
                         if (ah.Units.Count < 1)
@@ -77,14 +76,14 @@ namespace Tactics
                 }
 
                 // then attack
-                foreach (var ah in aaHexs)
+                foreach (var ah in adjacentHexes)
                 {
                     if (ah.ContainsOtherFactionUnit(Utility.SideToFaction(curSide)))
                     {
-                        var othunit = ah.Units[0];
+                        var otherUnit = ah.Units[0];
                         // Strength is compared only with the first unit in the hex, and must be
                         // strictly greater. The break limits each unit to one attack.
-                        if (curUnit.Strength > othunit.Strength)
+                        if (curUnit.Strength > otherUnit.Strength)
                         {
                             Utility.Work.mMovingUnit = curUnit;
                             mAttackEnemy(curUnit, ah);

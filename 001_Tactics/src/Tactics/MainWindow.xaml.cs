@@ -46,7 +46,7 @@ namespace Tactics
             gameTimer.Tick += new EventHandler(GameEngine);
             // The timer is not started here. A new game, a load or a zoom starts it.
             gameTimer.Interval = TimeSpan.FromMilliseconds(20);
-            SoundManager.StartSound("shortsemper-fidelis");
+            SoundManager.StartSound(SOUND_TITLE);
             // NaN means auto size, so these panels take their size from layout.
             IntroMessage.Width = double.NaN;
             IntroMessage.Height = double.NaN;
@@ -156,7 +156,7 @@ namespace Tactics
         {
             this.mEndOfTurnMessages = new List<ResultLine>();
 
-            SoundManager.StartSound("sneak2");
+            SoundManager.StartSound(SOUND_SNEAK);
 
             List<ResultLine> messages = new List<ResultLine>();
             // Production runs for the current side before the computer player moves.
@@ -314,10 +314,10 @@ namespace Tactics
             switch (wsa.CurrentState)
             {
                 case WaitState.PREGAME:
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(PreGame), wsa1);
+                    WaitPopper(PreGame, wsa1);
                     break;
                 case WaitState.STARTGAME:
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(StartGame), wsa1);
+                    WaitPopper(StartGame, wsa1);
                     break;
                 // This state and HDETONATEWEAPONLIST do not go through WaitPopper. Each one builds a
                 // new list and handles that, so the list passed in is not continued here.
@@ -325,34 +325,34 @@ namespace Tactics
                     EndGameList();
                     break;
                 case WaitState.END_TURN:
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(EndTurnState), wsa1);
+                    WaitPopper(EndTurnState, wsa1);
                     break;
                 case WaitState.ENDGAME:
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(EndGame), wsa1);
+                    WaitPopper(EndGame, wsa1);
                     break;
                 case WaitState.RESET_MAIN_SCREEN: // no actions required for this state
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(ResetMainScreen), wsa1);
+                    WaitPopper(ResetMainScreen, wsa1);
                     break;
                 case WaitState.HDETONATEWEAPONLIST:    // a shortcut since this one does not have user's intervention
                     HDetonateWeaponList(map1, wsa.GameSquareListArg);
                     break;
                 case WaitState.DETONATEWEAPONS:
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(DetonateWeapons), wsa1);
+                    WaitPopper(DetonateWeapons, wsa1);
                     break;
                 case WaitState.DESTROYTARGETS:
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(DestroyTargets), wsa1);
+                    WaitPopper(DestroyTargets, wsa1);
                     break;
                 case WaitState.MOVE_SETUP:
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(MoveSetup), wsa1);
+                    WaitPopper(MoveSetup, wsa1);
                     break;
                 case WaitState.MOVE_HEX:
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(MoveHex), wsa1);
+                    WaitPopper(MoveHex, wsa1);
                     break;
                 case WaitState.HMOVE_SHIP:
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(HMoveShip), wsa1);
+                    WaitPopper(HMoveShip, wsa1);
                     break;
                 case WaitState.HTELEPORT_SHIP:
-                    WaitPopper(new Func<WaitStateWithArg, WaitStateWithArgList, bool>(HTeleportShip), wsa1);
+                    WaitPopper(HTeleportShip, wsa1);
                     break;
                 case WaitState.NOTHING:
                 case WaitState.SHOW_CURRENT_BOARD:    // no actions required for either of these states
@@ -410,22 +410,22 @@ namespace Tactics
             List<GameHex> squares = wa.GameSquareListArg;
             logger.Info("DestroyTargets: squares.Count=" + squares.Count);
             boardUc.EndDetonations(squares);
-            var hex1 = squares[squares.Count - 1];
+            var targetHex = squares[squares.Count - 1];
             // Walks backwards so that RemoveAt does not shift units that have not been checked
             // yet. Units at zero or negative strength are removed from the canvas and the hex, and
             // victory tracking is updated for each.
-            for (var ix = hex1.Units.Count - 1; ix >= 0; ix--)
+            for (var ix = targetHex.Units.Count - 1; ix >= 0; ix--)
             {
-                var unit1 = hex1.Units[ix];
-                if (unit1.Strength <= 0)
+                var unit = targetHex.Units[ix];
+                if (unit.Strength <= 0)
                 {
-                    unit1.RemoveFromCanvas(boardUc.gc);
-                    hex1.Units.RemoveAt(ix);
+                    unit.RemoveFromCanvas(boardUc.gc);
+                    targetHex.Units.RemoveAt(ix);
                     var messages = new List<ResultLine>();
-                    Utility.Work.Victory.VictoryUpdateUnit(unit1, messages);
+                    Utility.Work.Victory.VictoryUpdateUnit(unit, messages);
                 }
             }
-            hex1.ReplaceCanvasContents(boardUc.gc);
+            targetHex.ReplaceCanvasContents(boardUc.gc);
             squares[0].ReplaceCanvasContents(boardUc.gc);
             Utility.Work.Victory.ReportChanges(Utility.SaveVictory);
             // Returns false so any remaining states run.
@@ -558,7 +558,7 @@ namespace Tactics
                 ResultBox.ShowError("MoveSetup: Unable to move there.");
                 return false;
             }
-            SoundManager.StartSound("tkmove1");
+            SoundManager.StartSound(SOUND_TKMOVE1);
             WaitStateWithArg nextState = new WaitStateWithArg(
                 WaitState.MOVE_HEX, map1);
             // Starts the per-hex loop. map1 travels as OtherArg1 because MoveHex reads the board
@@ -935,7 +935,6 @@ namespace Tactics
         private void ClearPreviousRectangles()
         {
             if (gameTimer != null) { gameTimer.Stop(); }
-            var uiElements = map1.gc.Children;
             for (int ix = map1.gc.Children.Count - 1; ix >= 0; ix--)
             {
                 Rectangle x = map1.gc.Children[ix] as Rectangle;
@@ -1056,10 +1055,10 @@ namespace Tactics
             double w2 = this.MainGrid.ColumnDefinitions[2].ActualWidth;
             double w3 = this.MainGrid.ColumnDefinitions[3].ActualWidth;
             vWidth = (int)(w1 + w2 + w3);
-            double w4 = this.MainGrid.RowDefinitions[1].ActualHeight;
-            double w5 = this.MainGrid.RowDefinitions[2].ActualHeight;
-            double w6 = this.MainGrid.RowDefinitions[3].ActualHeight;
-            vHeight = (int)(w4 + w5 + w6);
+            double h1 = this.MainGrid.RowDefinitions[1].ActualHeight;
+            double h2 = this.MainGrid.RowDefinitions[2].ActualHeight;
+            double h3 = this.MainGrid.RowDefinitions[3].ActualHeight;
+            vHeight = (int)(h1 + h2 + h3);
         }
     }
 }
