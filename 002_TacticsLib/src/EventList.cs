@@ -445,8 +445,6 @@ namespace TacticsLib
 
         private bool ProcessGameEvent(EventItem ei, RectCanvas aCanvas, Window aWindow, List<ResultLine> aSummaryMsgs, int aCurTurn)
         {
-            Brush transBrush = Brushes.Black;
-
             switch (ei.ETypeValue)
             {
                 case EventItem.EType.ADDUNIT:
@@ -492,7 +490,6 @@ namespace TacticsLib
         private bool HandleAddUnitEvent(EventItem ei, RectCanvas aCanvas, List<ResultLine> aSummaryMsgs)
         {
             Brush badBrush = Brushes.DarkRed;
-            Utility.Side aSide = ei.ESideValue;
             EventItem.EType eType = ei.ETypeValue;
 
             // Column and row come from the two string arguments. "3" and "7" select hex (3,7),

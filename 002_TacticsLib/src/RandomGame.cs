@@ -44,14 +44,14 @@ namespace TacticsLib {
     private int AddEvents(EventList aEvents) {
       // The list is reset first, so events from an earlier game never carry over.
       aEvents.Reset();
-      List<EventSort> startEvents; List<EventSort> fges = FirstGameEvents(out startEvents);
+      List<EventSort> startEvents; List<EventSort> firstGameEvents = FirstGameEvents(out startEvents);
       // The start events (the Paris objective) go first.
-      fges.InsertRange(0, startEvents);
+      firstGameEvents.InsertRange(0, startEvents);
       int i, turn = 1;
-      for (i = 0; i < fges.Count; i++) {
+      for (i = 0; i < firstGameEvents.Count; i++) {
         // The turn resets to 1 on every pass, so each first-game event starts on turn 1.
         turn = 1;
-        AddEventToList(fges[i], ref turn, aEvents);
+        AddEventToList(firstGameEvents[i], ref turn, aEvents);
       }
       return turn + 7;
     }

@@ -105,8 +105,6 @@ namespace Tactics
         /// </summary>
         private void DropSupplies(int supplyCost)
         {
-            var side = Utility.Work.Players.GetCurrentSide();
-
             var rsi = Utility.Work.Players.GetCurrentItem();
             ProductionSlotItem psi = rsi.SlotsValue.GetType(UnitImage.OtherTypeToString(UnitImage.OtherType.SUPPLIES));
             if (psi != null)
