@@ -383,7 +383,6 @@ namespace TacticsLib
                 using (StreamWriter xmlOut = new StreamWriter(fileName))
                 {
                     xmlOut.Write(ToXML());
-                    xmlOut.Close();
                 }
             }
             catch (Exception e)

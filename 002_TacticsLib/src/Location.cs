@@ -200,7 +200,6 @@ namespace TacticsLib
                 using (StreamWriter sw = new StreamWriter(fileName))
                 {
                     sw.Write(ToXML());
-                    sw.Close();
                 }
             }
             catch (Exception exc)

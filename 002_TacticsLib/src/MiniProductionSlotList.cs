@@ -254,7 +254,6 @@ namespace TacticsLib {
       try {
         using (StreamWriter file = new StreamWriter(fileName)) {
           file.Write(ToXML());
-          file.Close();
         }
       } catch (Exception ex) {
         // Any failure, including one thrown by ToXML, is turned into a false return here.
@@ -273,7 +272,6 @@ namespace TacticsLib {
         string xml;
         using (StreamReader file = new StreamReader(fileName)) {
           xml = file.ReadToEnd();
-          file.Close();
         }
         // An empty file gives a null list, and Set then throws, which ends in false.
         MiniProductionSlotList aList = FromXML(xml);

@@ -441,7 +441,6 @@ namespace TacticsLib
                 using (StreamWriter outFile = new StreamWriter(fileName))
                 {
                     outFile.Write(ToXML());
-                    outFile.Close();
                 }
             }
             catch (Exception e)

@@ -265,7 +265,6 @@ namespace TacticsLib
                 using (System.IO.StreamWriter file = new System.IO.StreamWriter(fileName))
                 {
                     file.Write(ToXML());
-                    file.Close();
                 }
             }
             catch (Exception ex)

@@ -148,7 +148,6 @@ namespace TacticsLib
                 using (var sw = new StreamWriter(fileName))
                 {
                     sw.Write(ToXML());
-                    sw.Close();
                 }
             }
             catch (Exception e)
@@ -168,7 +167,6 @@ namespace TacticsLib
                 using (var sw = new StreamReader(fileName))
                 {
                     buf = sw.ReadToEnd();
-                    sw.Close();
                 }
                 var workValues = FromXML(buf);
 
